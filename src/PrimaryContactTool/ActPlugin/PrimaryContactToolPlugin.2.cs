@@ -1,0 +1,813 @@
+using Act.Framework;
+using Act.Framework.Companies;
+using Act.Framework.Contacts;
+using Act.Framework.CustomEntities;
+using Act.Framework.Database;
+using Act.Framework.Entities;
+using Act.Framework.Lookups;
+using Act.Framework.MutableEntities;
+using Act.Framework.SupplementalFiles;
+using Act.Framework.Users;
+using Act.Shared.Licensing;
+using Act.UI;
+using Act.UI.Core;
+using Norreren.Util.LinkedContactUpdater.Config;
+using System;
+using System.Linq;
+using System.Collections.Generic;
+using System.Windows.Forms;
+using Act.Shared.Collections;
+using Localization.Main;
+using Localization.Dialogs;
+using System.Drawing;
+
+namespace PrimaryContactTool.ActPlugin
+{
+    public class PrimaryContactToolPlugin : IPlugin
+    {
+        private const FieldDataType YesNoFieldType = (FieldDataType)0;
+        private const FieldDataType CharacterFieldType = (FieldDataType)1;
+        private const FieldDataType InitialCapsFieldType = (FieldDataType)2;
+        private const FieldDataType LowercaseFieldType = (FieldDataType)3;
+        private const FieldDataType UppercaseFieldType = (FieldDataType)4;
+        private const FieldDataType PhoneFieldType = (FieldDataType)5;
+        private const FieldDataType UrlFieldType = (FieldDataType)6;
+        private const FieldDataType NumberFieldType = (FieldDataType)7;
+        private const FieldDataType CurrencyFieldType = (FieldDataType)8;
+        private const FieldDataType DecimalFieldType = (FieldDataType)9;
+        private const FieldDataType DateFieldType = (FieldDataType)10;
+        private const FieldDataType DateTimeFieldType = (FieldDataType)11;
+        private const FieldDataType TimeFieldType = (FieldDataType)12;
+        private const FieldDataType AnnualEventFieldType = (FieldDataType)13;
+        private const FieldDataType EmailFieldType = (FieldDataType)16;
+        private const FieldDataType AddressFieldType = (FieldDataType)17;
+
+        private const LogicalOperator CompanyLookupLogic = (LogicalOperator)0;
+        private const OperatorEnum CompanyLookupOperator = (OperatorEnum)3;
+
+        private ActApplication _app;
+        private MutableEntityFieldDescriptor _fav;
+        private CommandBarButton _settingsDialog;
+        private CommandBar _cmdBar;
+        private string _keyCommand;
+        private ConfigManager _mgr;
+        private ConfigItem _cfgItem;
+        private List<CommandBarButton> _mainButtons;
+        private bool hasLic = false;
+
+        #region IPlugin Members
+
+        public void OnLoad(ActApplication actApp)
+        {
+            this._app = actApp;
+            _app.AfterLogon += new EventHandler(OnAfterLogon);
+            this._app.BeforeLogoff += new EventHandler(OnBeforeLogoff);
+        }
+
+        private void OnAfterLogon(object o, EventArgs v)
+        {
+            try
+            {
+                this.hasLic = IsCTLicenseActivated();
+
+                this.RemoveObsoleteCommand();
+
+                _mainButtons = new List<CommandBarButton>();
+
+                // Remove each handler before adding it, so logging on again does not fire them
+                // twice.
+                _app.ViewLoaded -= new ViewEventHandler(__app_ViewLoaded1);
+                _app.ViewLoaded += new ViewEventHandler(__app_ViewLoaded1);
+                _app.ViewLoaded -= new ViewEventHandler(_app_ViewLoaded);
+                _app.ViewLoaded += new ViewEventHandler(_app_ViewLoaded);
+
+                _mgr = new ConfigManager(_app.ActFramework.SupplementalFileManager.Workgroup.GetTypePath(SupplementalType.CompanionFile, true));
+
+                this._cfgItem = (ConfigItem)_mgr.LoadConfig();
+                if (this._cfgItem == null)
+                    this._cfgItem = new ConfigItem();
+
+                Guid currentRoleID = this._app.ActFramework.CurrentUser.Role.RoleID;
+                // Only managers and administrators get the settings entry.
+                if (currentRoleID == this._app.ActFramework.Roles.Role_Manager.RoleID || currentRoleID == this._app.ActFramework.Roles.Role_Administrator.RoleID)
+                {
+                    this.RegisterChildButton(GetPrimaryMenuCaption(), GetPrimaryMenuTooltip(), GetPrimaryIcon(), false, new CommandHandler(this.Settings), 0, true);
+                }
+
+                this.RegisterChildButton(GetFindDuplicatesCaption(), GetFindDuplicatesTooltip(), GetPrimaryIcon(), false, new CommandHandler(this.ShowPrimaryContacts_Command), 3, false);
+                this.RegisterChildButton(GetUpdateCaption(), GetUpdateTooltip(), null, false, new CommandHandler(this.UpdateContacts_Command), 0, false);
+                this.RegisterChildButton("FindDupes", SPT.Localization.Strings.FindDuplicatePrimaryContacts, GetFindDuplicatesIcon(), false, new CommandHandler(this.ProcessDupes_Command), 0, false);
+
+                this.LoadFavField();
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, GetMessageBoxTitle(), MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+        }
+
+        private void ProcessDupes_Command(string obj)
+        {
+            using (var f = new FindDupesForms())
+            {
+                f.ShowDialog();
+                f.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// True only for a Premium tier with a Premium Plus serial. Any error reading the license
+        /// counts as not licensed, which hides custom tables in settings and skips the record
+        /// manager prompts.
+        /// </summary>
+        public bool IsCTLicenseActivated()
+        {
+            try
+            {
+                var license = new LicenseManager();
+                if (license.ProductTier != ProductTier.Premium)
+                {
+                    return false;
+                }
+                else if (license.IsSerialPremiumPlus == false)
+                {
+                    return false;
+                }
+                else
+                {
+                    return true;
+                }
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        private void RemoveObsoleteCommand()
+        {
+            this.UnregisterCommand(GetResourceString(2248));
+        }
+
+        /// <summary>
+        /// The menu buttons are shown only on the contact navigation and detail views. The settings
+        /// button was never added to the list, so it stays visible everywhere.
+        /// </summary>
+        private void _app_ViewLoaded(object sender, ViewEventArgs e)
+        {
+
+            try
+            {
+                var viewName = e.View.GetType().FullName;
+
+                // Show buttons only on nav view and detail views
+                if (viewName == "Act.UI.Contacts.NavigationView" || viewName == "Act.UI.Contacts.DetailView")
+                {
+                    foreach (var b in _mainButtons)
+                    {
+                        b.IsVisible = true;
+                    }
+                }
+                else
+                {
+                    foreach (var b in _mainButtons)
+                    {
+                        b.IsVisible = false;
+                    }
+                }
+            }
+            catch
+            {
+            }
+        }
+
+        /// <summary>
+        /// Adds the toolbar button once, on the first view that is not the contact navigation view,
+        /// and then unsubscribes itself.
+        /// </summary>
+        private void __app_ViewLoaded1(object sender, ViewEventArgs e)
+        {
+            if (e.View.GetType().FullName == "Act.UI.Contacts.NavigationView")
+                return;
+
+            _keyCommand = "PrimaryContactTool_Menu_";
+
+            this._settingsDialog = new CommandBarButton(_cfgItem.ToolbarCaption, "", null, _keyCommand, string.Empty);
+            this._settingsDialog.DisplayStyle = CommandBarControl.ItemDisplayStyle.Image;
+            this._settingsDialog.Icon = GetDefaultIcon();
+            this._settingsDialog.Click += new CommandBarControl.ItemClicked(this._settingsDialog_Click);
+
+            CommandBar viewBar = (CommandBar)((IView)e.View).GetCommandBarCollection()[0];
+            this._cmdBar = this._app.Explorer.CommandBarCollection[viewBar.Name];
+
+            // Removes an earlier copy so the same key is not added to the bar twice.
+            if (this._cmdBar.ControlCollection.Contains(_keyCommand))
+            {
+                this._cmdBar.ControlCollection.Remove(_settingsDialog);
+            }
+
+            this._cmdBar.ControlCollection.Add(this._settingsDialog);
+
+            // Hiding and showing the bar again makes it redraw with the new button.
+            this._cmdBar.IsVisible = false;
+            this._cmdBar.IsVisible = true;
+
+            _app.ViewLoaded -= new ViewEventHandler(__app_ViewLoaded1);
+        }
+
+        public void OnUnLoad()
+        {
+        }
+
+        #endregion
+
+        private void Settings(string obj)
+        {
+            using (var settingsDialog = new Norreren.Util.LinkedContactUpdater.SettingsForm() { EnableCustomTables = hasLic })
+            {
+                if (settingsDialog.ShowDialog() == DialogResult.OK)
+                {
+                    _cfgItem = (ConfigItem)_mgr.LoadConfig();
+                    _settingsDialog.Text = _cfgItem.ToolbarCaption;
+                }
+            }
+        }
+
+        #region Methods
+
+        private void RegisterChildButton(String alias, String text, System.Drawing.Icon icon, Boolean hasSep, CommandHandler handler, Int32 subItem = 0, Boolean removeSettings = false)
+        {
+            try
+            {
+                // Unregister any earlier copy first, so a new logon replaces the button and does
+                // not add a second one.
+                if (this.ButtonExists(alias))
+                {
+                    this.UnregisterCommand(alias);
+                }
+
+                // The parent menu key is the alias cut before its last "Menubar". An alias without
+                // it makes Substring throw, and the empty catch then skips the button.
+                CommandBarControl parentMenu = this._app.Explorer.CommandBarCollection["WCM_MENU"].ControlCollection[TrimViewName(alias)];
+
+                CommandBarButton _customExportChildBtn = new CommandBarButton(text, text, null, alias, null, null);
+                _customExportChildBtn.DisplayStyle = CommandBarControl.ItemDisplayStyle.Image;
+                if (icon != null)
+                    _customExportChildBtn.Icon = icon;
+                _customExportChildBtn.HasSeparator = hasSep;
+
+                this._app.RegisterCommand(alias, new CommandHandler(handler), Act.UI.RegisterType.AllViews);
+
+                if (subItem == 0)
+                {
+                    parentMenu.AddSubItem(_customExportChildBtn);
+                }
+                else
+                {
+                    parentMenu.AddSubItem(_customExportChildBtn, subItem);
+                }
+
+                if (!removeSettings)
+                {
+                    _mainButtons.Add(_customExportChildBtn);
+                }
+            }
+            catch
+            {
+            }
+
+        }
+
+        private Boolean ButtonExists(String alias)
+        {
+            return this._app.Explorer.CommandBarCollection["WCM_MENU"].ControlCollection[alias] != null;
+        }
+
+        /// <summary>
+        /// Throws when the name does not contain "Menubar".
+        /// </summary>
+        private String TrimViewName(String name)
+        {
+            return name.Substring(0, name.LastIndexOf("Menubar"));
+        }
+
+        private void UnregisterCommand(String alias)
+        {
+            this._app.RevokeCommand(alias);
+            CommandBarControl control = this._app.Explorer.CommandBarCollection["WCM_MENU"].ControlCollection[alias];
+            this._app.Explorer.CommandBarCollection["WCM_MENU"].ControlCollection[TrimViewName(alias)].RemoveSubItem(control);
+        }
+
+        #endregion
+
+        private void LoadFavField()
+        {
+            _fav = GetFavField();
+        }
+
+        public static MutableEntityFieldDescriptor GetFavField()
+        {
+            return Act.UI.ActApplication.Instance.ActFramework.Contacts.GetMutableEntityFieldDescriptor("Flag_IsNew", true);
+        }
+
+        private void UpdateContacts_Command(string o)
+        {
+            try
+            {
+                ContactList contacts = _app.ApplicationState.CurrentContactList;
+
+                if (contacts == null || contacts.Count == 0)
+                {
+                    MessageBox.Show(GetNoContactsMessage(), GetMessageBoxTitle(), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                    return;
+                }
+
+                if (MessageBox.Show(string.Format(GetDuplicatesFoundFormat(), contacts.Count), GetMessageBoxTitle(), MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes)
+                    return;
+
+                bool copyRM = false;
+                // The record manager prompt is shown only with a license and when fewer tables are
+                // excluded than there are sub-entity tables, so at least one table is relinked.
+                if (this.hasLic)
+                {
+                    CustomEntityDescriptor[] subEntities = _app.ActFramework.CustomEntities.GetCustomSubEntities();
+                    int totalTables = subEntities == null ? 0 : subEntities.Length;
+
+                    _cfgItem = ((ConfigItem)_mgr.LoadConfig());
+                    // When the config or its list is null, the lifted comparison gives false, so
+                    // there is no prompt.
+                    if (_cfgItem?.TablesToExlcude?.Count < totalTables)
+                        if (MessageBox.Show(GetUpdateConfirmMessage(), GetMessageBoxTitle(), MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
+                            copyRM = true;
+                }
+
+                foreach (Contact c in contacts)
+                {
+                    this.SetPrimaryContact(c.ID, copyRM);
+                }
+
+                MessageBox.Show(GetCompletedMessage(), GetMessageBoxTitle(), MessageBoxButtons.OK, MessageBoxIcon.Information);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, GetMessageBoxTitle(), MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+        }
+
+        private void _settingsDialog_Click(object sender, EventArgs e)
+        {
+            try
+            {
+                // Sends keys before reading the current contact.
+                SendKeys.SendWait(GetResourceString(2616));
+
+                Contact contact = _app.ApplicationState.CurrentContact;
+                bool copyRM = false;
+
+                if (this.hasLic)
+                {
+                    CustomEntityDescriptor[] subEntities = _app.ActFramework.CustomEntities.GetCustomSubEntities();
+                    int totalTables = subEntities == null ? 0 : subEntities.Length;
+
+                    _cfgItem = ((ConfigItem)_mgr.LoadConfig());
+                    if (_cfgItem?.TablesToExlcude?.Count < totalTables)
+                        if (MessageBox.Show(GetConfirmCompanyUpdateMessage(), GetMessageBoxTitle(), MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
+                            copyRM = true;
+                }
+
+                // Throws NullReferenceException when no contact is current; the catch shows the
+                // message.
+                this.SetPrimaryContact(contact.ID, copyRM);
+
+                MessageBox.Show(string.Format(GetCompanyMismatchMessage(), contact, contact.Company), GetMessageBoxTitle(), MessageBoxButtons.OK, MessageBoxIcon.Information);
+
+                _app.RefreshView(_app.CurrentViewName);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, GetMessageBoxTitle(), MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+        }
+
+        private void SetPrimaryContact(Guid contactID, bool copyRM)
+        {
+            Company company = null;
+            Contact primary = _app.ActFramework.Contacts.GetContactsByID(new SortCriteria[0], new Guid[] { contactID })[0];
+            Guid primaryRecordManagerID = primary.RecordManagerID;
+            CustomEntityDescriptor[] subEntities = _app.ActFramework.CustomEntities.GetCustomSubEntities();
+
+            _fav.SetValue(primary, true);
+            primary.Update();
+
+            if (primary.CompanyID != Guid.Empty)
+            {
+                company = _app.ActFramework.Companies.GetCompaniesByID(new SortCriteria[0], new Guid[] { primary.CompanyID })[0];
+            }
+            else
+            {
+                // With no company link and no company name there is nothing to link or create, so
+                // stop before any company-side change.
+                if (string.IsNullOrEmpty(primary.Company))
+                    throw new Exception(string.Format(GetNoCompanyMessage(), primary));
+
+                company = this.FindOrCreateCompany(primary.Company);
+                // Link and save before the company's contact list is read below, otherwise the new
+                // primary would not be among the contacts that get relinked and updated.
+                primary.SetCompanyLink(company);
+                primary.Update();
+            }
+
+            // Config is read again here, not taken from the cached item, so each call uses the
+            // settings as stored at that moment.
+            ConfigItem cfg = (ConfigItem)new ConfigManager(_app.ActFramework.SupplementalFileManager.Workgroup.GetTypePath(SupplementalType.CompanionFile, true)).LoadConfig();
+            if (cfg == null)
+                cfg = new ConfigItem();
+
+            foreach (Contact c in company.GetContacts(new SortCriteria[0]))
+            {
+                // Every sub-entity record of every company contact, in each table not excluded, is
+                // moved to the company; with copyRM it is also moved to the primary contact. A
+                // record that fails to update is skipped and the rest still run.
+                if (subEntities != null)
+                {
+                    foreach (var c2 in subEntities)
+                    {
+                        if (!(cfg.TablesToExlcude.Contains(c2.Name)))
+                        {
+                            CustomEntityList<CustomSubEntity> cses = _app.ActFramework.CustomEntities.GetSubEntityManager<CustomSubEntity>(c2).GetCustomSubEntities(c, new SortCriteria[0]);
+                            if (cses != null)
+                            {
+                                foreach (CustomSubEntity cse in cses)
+                                {
+                                    try
+                                    {
+                                        if (copyRM)
+                                        {
+                                            cse.SetContacts(_app.ActFramework.Contacts.GetContactAsContactList(primary));
+                                            cse.Update();
+                                        }
+                                        cse.SetCompanies(_app.ActFramework.Companies.GetCompanyAsCompanyList(company));
+                                        cse.Update();
+                                    }
+                                    catch
+                                    {
+
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+
+                // The primary was already flagged above, so only the other contacts are unflagged
+                // and get its record manager.
+                if (c.ID != primary.ID)
+                {
+                    _fav.SetValue(c, false);
+                    c.Update();
+
+                    // The record manager ID was read before the primary was updated. When no user
+                    // has that ID nothing is copied. The company gets the manager once for each
+                    // other contact, so with no other contacts it is never set.
+                    if (cfg.CopyRecordManager)
+                    {
+                        var users = _app.ActFramework.Users.Users;
+                        var recordManager = ((IEnumerable<User>)users).FirstOrDefault(x => x.ID == primaryRecordManagerID);
+
+                        if (recordManager != null)
+                        {
+                            try
+                            {
+                                company.SetRecordManager(recordManager);
+                                company.Update();
+                            }
+                            catch
+                            {
+                            }
+                            try
+                            {
+                                c.SetRecordManager(recordManager);
+                                c.Update();
+                            }
+                            catch
+                            {
+                            }
+                        }
+                    }
+                }
+            }
+
+            // Builds the company to contact field pairs by matching display names without regard
+            // to case. A name with no match leaves a null descriptor, and the loops below would
+            // then throw.
+            CompanyContactMapItem[] map = _app.ActFramework.Contacts.GetLinkedCompanyContactFieldsMap();
+            List<LinkedFieldObject> linkedFields = new List<LinkedFieldObject>();
+            for (int i = 0; i < map.Length; i++)
+            {
+                CompanyContactMapItem item = map[i];
+                LinkedFieldObject linkedField = new LinkedFieldObject();
+                linkedField.ContactFieldName = item.ContactFieldName;
+                linkedField.CompanyFieldName = item.CompanyFieldName;
+                linkedField.ContactFD = this.FindContactField(linkedField.ContactFieldName);
+                linkedField.CompanyFD = this.FindCompanyField(linkedField.CompanyFieldName);
+                linkedFields.Add(linkedField);
+            }
+
+            // Step one: the primary contact's values overwrite the company's linked fields. The
+            // history items are filled in but not stored anywhere.
+            for (int i = 0; i < linkedFields.Count; i++)
+            {
+                FieldHistory history = new FieldHistory();
+                LinkedFieldObject linkedField = linkedFields[i];
+                object originalValue = linkedField.CompanyFD.GetValue(company);
+                if (originalValue == null)
+                    originalValue = "";
+                history.FieldName = linkedField.CompanyFieldName;
+                history.NewValue = this.GetFieldValueString(linkedField.ContactFD, primary);
+                history.OriginalValue = originalValue.ToString();
+                this.SetFieldValue(history.NewValue, linkedField.CompanyFD, company);
+                company.Update();
+            }
+
+            // Step two: the company's values, now those of the primary, are written to every
+            // contact of the company, the primary included. This has to run after step one or
+            // contacts would get the old company values.
+            foreach (Contact c in company.GetContacts(new SortCriteria[0]))
+            {
+                for (int i = 0; i < linkedFields.Count; i++)
+                {
+                    FieldHistory history = new FieldHistory();
+                    LinkedFieldObject linkedField = linkedFields[i];
+                    history.FieldName = linkedField.CompanyFieldName;
+                    history.NewValue = this.GetFieldValueString(linkedField.CompanyFD, company);
+                    this.SetFieldValue(history.NewValue, linkedField.ContactFD, c);
+                    c.Update();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Writes a value given as text into a field, converted to the field's type. Read-only
+        /// fields and types with no case are left as they are. The value is trimmed, so an empty or
+        /// blank text clears number, date and decimal fields. A number that fails to convert is
+        /// dropped quietly, while bad dates or decimals throw to the caller.
+        /// </summary>
+        private void SetFieldValue(string value, MutableEntityFieldDescriptor field, Entity entity)
+        {
+            if (field.IsReadOnly)
+                return;
+
+            value = value.Trim();
+
+            switch (field.ACTFieldType)
+            {
+                case NumberFieldType:
+                    try
+                    {
+                        // Int32 only: a text like "12.5" or a value above 2147483647 fails to
+                        // convert and is skipped.
+                        int? intValue;
+                        if (string.IsNullOrEmpty(value))
+                            intValue = null;
+                        else
+                            intValue = Convert.ToInt32(value);
+                        field.SetValue(entity, intValue);
+                    }
+                    catch
+                    {
+                    }
+                    break;
+
+                case YesNoFieldType:
+                    // Blank clears the field. Only text matching one of the resource strings
+                    // counts as true; any other text sets false.
+                    if (string.IsNullOrEmpty(value))
+                    {
+                        field.SetValue(entity, null);
+                    }
+                    else if (value.ToUpper().Equals(GetResourceString(2624)) || value.ToUpper().Equals(GetResourceString(2634)) || value.Equals(GetResourceString(2646)))
+                    {
+                        field.SetValue(entity, true);
+                    }
+                    else
+                    {
+                        field.SetValue(entity, false);
+                    }
+                    break;
+
+                case DateFieldType:
+                case DateTimeFieldType:
+                case TimeFieldType:
+                case AnnualEventFieldType:
+                    DateTime? dateValue;
+                    if (string.IsNullOrEmpty(value))
+                        dateValue = null;
+                    else
+                        dateValue = Convert.ToDateTime(value);
+                    field.SetValue(entity, dateValue);
+                    break;
+
+                case CurrencyFieldType:
+                case DecimalFieldType:
+                    decimal? decimalValue;
+                    if (string.IsNullOrEmpty(value))
+                        decimalValue = null;
+                    else
+                        decimalValue = Convert.ToDecimal(value);
+                    field.SetValue(entity, decimalValue);
+                    break;
+
+                case CharacterFieldType:
+                case InitialCapsFieldType:
+                case LowercaseFieldType:
+                case UppercaseFieldType:
+                case PhoneFieldType:
+                case UrlFieldType:
+                case EmailFieldType:
+                case AddressFieldType:
+                    field.SetValue(entity, value);
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// Gives "" for null so it can be passed straight to SetFieldValue, which calls Trim.
+        /// </summary>
+        private string GetFieldValueString(MutableEntityFieldDescriptor field, Entity entity)
+        {
+            object value = field.GetValue(entity);
+            if (value != null)
+                return value.ToString();
+            return "";
+        }
+
+        private MutableEntityFieldDescriptor FindCompanyField(string name)
+        {
+            CompanyFieldDescriptor[] fields = _app.ActFramework.Companies.GetCompanyFieldDescriptors();
+            foreach (CompanyFieldDescriptor field in fields)
+            {
+                if (field.DisplayName.ToLower() == name.ToLower())
+                    return field;
+            }
+            return null;
+        }
+
+        private ContactFieldDescriptor FindContactField(string name)
+        {
+            ContactFieldDescriptor[] fields = _app.ActFramework.Contacts.GetContactFieldDescriptors();
+            foreach (ContactFieldDescriptor field in fields)
+            {
+                if (field.DisplayName.ToLower() == name.ToLower())
+                    return field;
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Returns the first company found by the lookup on the company name field for the given
+        /// name, or creates a company with that name and saves it when nothing matches.
+        /// </summary>
+        private Company FindOrCreateCompany(string companyName)
+        {
+            Company company = null;
+            List<Criteria> criteria = new List<Criteria>();
+            CriteriaColumn column = _app.ActFramework.Lookups.GetCriteriaColumn((CompanyFieldDescriptor)_app.ActFramework.Companies.GetCompanyFieldDescriptor(GetResourceString(2652), true));
+            criteria.Add(new Criteria(CompanyLookupLogic, 0, 0, column, CompanyLookupOperator, companyName));
+
+            // The lookup replaces the current company lookup in the application.
+            CompanyList companies = _app.ActFramework.Lookups.LookupCompaniesReplace(criteria.ToArray()).GetCompanies(new SortCriteria[0]);
+            if (companies != null && companies.Count > 0)
+            {
+                company = companies[0];
+            }
+            else
+            {
+                company = _app.ActFramework.Companies.CreateCompany();
+                company.Name = companyName;
+                company.Update();
+            }
+            return company;
+        }
+
+        private void ShowPrimaryContacts_Command(string o)
+        {
+            // Every contact whose flag field is true, meaning the primary contacts.
+            ContactList v = _app.ActFramework.Contacts.GetContacts(new SortCriteria[0], new IFilterCriteria[] { new ComparisonFilterCriteria(_fav, ComparisonFilterCriteria.Operation.Equal, true) });
+
+            if (v == null || v.Count == 0)
+            {
+                MessageBox.Show(GetNoContactsFoundMessage(), "", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                return;
+            }
+
+            _app.UILookupManager.LookupContacts(v);
+            _app.UIContactManager.ShowListView();
+        }
+
+        /// <summary>
+        /// Revokes the commands registered at logon, so the next logon can register them again.
+        /// </summary>
+        private void OnBeforeLogoff(object o, EventArgs v)
+        {
+            this.UnregisterCommand(GetPrimaryMenuCaption());
+            this.UnregisterCommand(GetFindDuplicatesCaption());
+            this.UnregisterCommand(GetUpdateCaption());
+            this.UnregisterCommand("FindDupes");
+        }
+
+        private static string GetResourceString(int id)
+        {
+            return (string)gAbH8KKtHijVNVkKBr.LocalizedStrings.mUpaGMRoJu(id);
+        }
+
+        private static string GetPrimaryMenuCaption()
+        {
+            return (string)MainStrings.GetStringOne();
+        }
+
+        private static string GetPrimaryMenuTooltip()
+        {
+            return (string)DialogStrings.GetMessage11();
+        }
+
+        private static Icon GetPrimaryIcon()
+        {
+            return (Icon)MainStrings.GetFourthIcon();
+        }
+
+        private static string GetFindDuplicatesCaption()
+        {
+            return (string)MainStrings.GetStringTwo();
+        }
+
+        private static string GetFindDuplicatesTooltip()
+        {
+            return (string)DialogStrings.GetMessage12();
+        }
+
+        private static string GetUpdateCaption()
+        {
+            return (string)MainStrings.GetStringFour();
+        }
+
+        private static string GetUpdateTooltip()
+        {
+            return (string)DialogStrings.GetMessage3();
+        }
+
+        private static Icon GetFindDuplicatesIcon()
+        {
+            return (Icon)MainStrings.GetSecondIcon();
+        }
+
+        private static Icon GetDefaultIcon()
+        {
+            return (Icon)MainStrings.GetThirdIcon();
+        }
+
+        private static string GetMessageBoxTitle()
+        {
+            return (string)DialogStrings.GetMessage2();
+        }
+
+        private static string GetNoContactsMessage()
+        {
+            return (string)DialogStrings.NOHmefR6ZF();
+        }
+
+        private static string GetDuplicatesFoundFormat()
+        {
+            return (string)DialogStrings.GetMessage1();
+        }
+
+        private static string GetUpdateConfirmMessage()
+        {
+            return (string)DialogStrings.GetMessage6();
+        }
+
+        private static string GetCompletedMessage()
+        {
+            return (string)DialogStrings.GetMessage17();
+        }
+
+        private static string GetConfirmCompanyUpdateMessage()
+        {
+            return (string)DialogStrings.GetMessage7();
+        }
+
+        private static string GetCompanyMismatchMessage()
+        {
+            return (string)DialogStrings.GetMessage16();
+        }
+
+        private static string GetNoCompanyMessage()
+        {
+            return (string)DialogStrings.GetMessage15();
+        }
+
+        private static string GetNoContactsFoundMessage()
+        {
+            return (string)DialogStrings.GetMessage10();
+        }
+    }
+}
