@@ -3,11 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows.Forms;
-using Act.Framework.Contexts;
-using Act.Framework.Globalization;
-using Act.Framework.Reports;
 using Act.Framework;
-using Act.Framework.Authentication;
 using Act.UI;
 using Act.Framework.Entities;
 using Act.Framework.Contacts;
@@ -15,7 +11,6 @@ using Act.Framework.Lookups;
 using Act.Framework.MutableEntities;
 using Act.Shared.Collections;
 using SPT.Localization;
-using Localization.Dialogs;
 
 namespace PrimaryContactTool
 {
@@ -31,13 +26,6 @@ namespace PrimaryContactTool
         private HashSet<Guid> _checkedContacts;
         private int _contactCount;
         private bool _reportProgress;
-        public FindDupesForms()
-        {
-            InitializeComponent();
-            _activeConnection = (ActApplication)ActApplication.Instance;
-            _checkedContacts = new HashSet<Guid>();
-        }
-
         private void Form1_Load(object sender, EventArgs e)
         {
             try
@@ -59,7 +47,7 @@ namespace PrimaryContactTool
                 // RunWorkerCompleted never fires.
                 if (_primaryContacts == null || _primaryContacts.Count == 0)
                 {
-                    MessageBox.Show(DialogStrings.GetMessage10(), "", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                    MessageBox.Show(Messages.NoPrimaryContactsWarning(), "", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                     this.Close();
                     return;
                 }
@@ -85,7 +73,7 @@ namespace PrimaryContactTool
         private void UpdateText()
         {
             //Update labels on form
-            _buttonCancel.Text = DialogStrings.Cancel;
+            _buttonCancel.Text = Messages.Cancel;
             _labelStatus.Text = "";
             Text = Strings.FindDuplicates;
         }

@@ -17,13 +17,12 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using Act.Shared.Collections;
-using Localization.Main;
-using Localization.Dialogs;
+using SPT.Localization;
 using System.Drawing;
 
 namespace PrimaryContactTool.ActPlugin
 {
-    public class PrimaryContactToolPlugin : IPlugin
+    public partial class PrimaryContactToolPlugin : IPlugin
     {
         private const FieldDataType YesNoFieldType = (FieldDataType)0;
         private const FieldDataType CharacterFieldType = (FieldDataType)1;
@@ -56,13 +55,6 @@ namespace PrimaryContactTool.ActPlugin
         private bool hasLic = false;
 
         #region IPlugin Members
-
-        public void OnLoad(ActApplication actApp)
-        {
-            this._app = actApp;
-            _app.AfterLogon += new EventHandler(OnAfterLogon);
-            this._app.BeforeLogoff += new EventHandler(OnBeforeLogoff);
-        }
 
         private void OnAfterLogon(object o, EventArgs v)
         {
@@ -112,35 +104,6 @@ namespace PrimaryContactTool.ActPlugin
             {
                 f.ShowDialog();
                 f.Dispose();
-            }
-        }
-
-        /// <summary>
-        /// True only for a Premium tier with a Premium Plus serial. Any error reading the license
-        /// counts as not licensed, which hides custom tables in settings and skips the record
-        /// manager prompts.
-        /// </summary>
-        public bool IsCTLicenseActivated()
-        {
-            try
-            {
-                var license = new LicenseManager();
-                if (license.ProductTier != ProductTier.Premium)
-                {
-                    return false;
-                }
-                else if (license.IsSerialPremiumPlus == false)
-                {
-                    return false;
-                }
-                else
-                {
-                    return true;
-                }
-            }
-            catch (Exception)
-            {
-                return false;
             }
         }
 
@@ -213,10 +176,6 @@ namespace PrimaryContactTool.ActPlugin
             this._cmdBar.IsVisible = true;
 
             _app.ViewLoaded -= new ViewEventHandler(__app_ViewLoaded1);
-        }
-
-        public void OnUnLoad()
-        {
         }
 
         #endregion
@@ -300,16 +259,6 @@ namespace PrimaryContactTool.ActPlugin
 
         #endregion
 
-        private void LoadFavField()
-        {
-            _fav = GetFavField();
-        }
-
-        public static MutableEntityFieldDescriptor GetFavField()
-        {
-            return Act.UI.ActApplication.Instance.ActFramework.Contacts.GetMutableEntityFieldDescriptor("Flag_IsNew", true);
-        }
-
         private void UpdateContacts_Command(string o)
         {
             try
@@ -386,247 +335,6 @@ namespace PrimaryContactTool.ActPlugin
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message, GetMessageBoxTitle(), MessageBoxButtons.OK, MessageBoxIcon.Error);
-            }
-        }
-
-        private void SetPrimaryContact(Guid contactID, bool copyRM)
-        {
-            Company company = null;
-            Contact primary = _app.ActFramework.Contacts.GetContactsByID(new SortCriteria[0], new Guid[] { contactID })[0];
-            Guid primaryRecordManagerID = primary.RecordManagerID;
-            CustomEntityDescriptor[] subEntities = _app.ActFramework.CustomEntities.GetCustomSubEntities();
-
-            _fav.SetValue(primary, true);
-            primary.Update();
-
-            if (primary.CompanyID != Guid.Empty)
-            {
-                company = _app.ActFramework.Companies.GetCompaniesByID(new SortCriteria[0], new Guid[] { primary.CompanyID })[0];
-            }
-            else
-            {
-                // With no company link and no company name there is nothing to link or create, so
-                // stop before any company-side change.
-                if (string.IsNullOrEmpty(primary.Company))
-                    throw new Exception(string.Format(GetNoCompanyMessage(), primary));
-
-                company = this.FindOrCreateCompany(primary.Company);
-                // Link and save before the company's contact list is read below, otherwise the new
-                // primary would not be among the contacts that get relinked and updated.
-                primary.SetCompanyLink(company);
-                primary.Update();
-            }
-
-            // Config is read again here, not taken from the cached item, so each call uses the
-            // settings as stored at that moment.
-            ConfigItem cfg = (ConfigItem)new ConfigManager(_app.ActFramework.SupplementalFileManager.Workgroup.GetTypePath(SupplementalType.CompanionFile, true)).LoadConfig();
-            if (cfg == null)
-                cfg = new ConfigItem();
-
-            foreach (Contact c in company.GetContacts(new SortCriteria[0]))
-            {
-                // Every sub-entity record of every company contact, in each table not excluded, is
-                // moved to the company; with copyRM it is also moved to the primary contact. A
-                // record that fails to update is skipped and the rest still run.
-                if (subEntities != null)
-                {
-                    foreach (var c2 in subEntities)
-                    {
-                        if (!(cfg.TablesToExlcude.Contains(c2.Name)))
-                        {
-                            CustomEntityList<CustomSubEntity> cses = _app.ActFramework.CustomEntities.GetSubEntityManager<CustomSubEntity>(c2).GetCustomSubEntities(c, new SortCriteria[0]);
-                            if (cses != null)
-                            {
-                                foreach (CustomSubEntity cse in cses)
-                                {
-                                    try
-                                    {
-                                        if (copyRM)
-                                        {
-                                            cse.SetContacts(_app.ActFramework.Contacts.GetContactAsContactList(primary));
-                                            cse.Update();
-                                        }
-                                        cse.SetCompanies(_app.ActFramework.Companies.GetCompanyAsCompanyList(company));
-                                        cse.Update();
-                                    }
-                                    catch
-                                    {
-
-                                    }
-                                }
-                            }
-                        }
-                    }
-                }
-
-                // The primary was already flagged above, so only the other contacts are unflagged
-                // and get its record manager.
-                if (c.ID != primary.ID)
-                {
-                    _fav.SetValue(c, false);
-                    c.Update();
-
-                    // The record manager ID was read before the primary was updated. When no user
-                    // has that ID nothing is copied. The company gets the manager once for each
-                    // other contact, so with no other contacts it is never set.
-                    if (cfg.CopyRecordManager)
-                    {
-                        var users = _app.ActFramework.Users.Users;
-                        var recordManager = ((IEnumerable<User>)users).FirstOrDefault(x => x.ID == primaryRecordManagerID);
-
-                        if (recordManager != null)
-                        {
-                            try
-                            {
-                                company.SetRecordManager(recordManager);
-                                company.Update();
-                            }
-                            catch
-                            {
-                            }
-                            try
-                            {
-                                c.SetRecordManager(recordManager);
-                                c.Update();
-                            }
-                            catch
-                            {
-                            }
-                        }
-                    }
-                }
-            }
-
-            // Builds the company to contact field pairs by matching display names without regard
-            // to case. A name with no match leaves a null descriptor, and the loops below would
-            // then throw.
-            CompanyContactMapItem[] map = _app.ActFramework.Contacts.GetLinkedCompanyContactFieldsMap();
-            List<LinkedFieldObject> linkedFields = new List<LinkedFieldObject>();
-            for (int i = 0; i < map.Length; i++)
-            {
-                CompanyContactMapItem item = map[i];
-                LinkedFieldObject linkedField = new LinkedFieldObject();
-                linkedField.ContactFieldName = item.ContactFieldName;
-                linkedField.CompanyFieldName = item.CompanyFieldName;
-                linkedField.ContactFD = this.FindContactField(linkedField.ContactFieldName);
-                linkedField.CompanyFD = this.FindCompanyField(linkedField.CompanyFieldName);
-                linkedFields.Add(linkedField);
-            }
-
-            // Step one: the primary contact's values overwrite the company's linked fields. The
-            // history items are filled in but not stored anywhere.
-            for (int i = 0; i < linkedFields.Count; i++)
-            {
-                FieldHistory history = new FieldHistory();
-                LinkedFieldObject linkedField = linkedFields[i];
-                object originalValue = linkedField.CompanyFD.GetValue(company);
-                if (originalValue == null)
-                    originalValue = "";
-                history.FieldName = linkedField.CompanyFieldName;
-                history.NewValue = this.GetFieldValueString(linkedField.ContactFD, primary);
-                history.OriginalValue = originalValue.ToString();
-                this.SetFieldValue(history.NewValue, linkedField.CompanyFD, company);
-                company.Update();
-            }
-
-            // Step two: the company's values, now those of the primary, are written to every
-            // contact of the company, the primary included. This has to run after step one or
-            // contacts would get the old company values.
-            foreach (Contact c in company.GetContacts(new SortCriteria[0]))
-            {
-                for (int i = 0; i < linkedFields.Count; i++)
-                {
-                    FieldHistory history = new FieldHistory();
-                    LinkedFieldObject linkedField = linkedFields[i];
-                    history.FieldName = linkedField.CompanyFieldName;
-                    history.NewValue = this.GetFieldValueString(linkedField.CompanyFD, company);
-                    this.SetFieldValue(history.NewValue, linkedField.ContactFD, c);
-                    c.Update();
-                }
-            }
-        }
-
-        /// <summary>
-        /// Writes a value given as text into a field, converted to the field's type. Read-only
-        /// fields and types with no case are left as they are. The value is trimmed, so an empty or
-        /// blank text clears number, date and decimal fields. A number that fails to convert is
-        /// dropped quietly, while bad dates or decimals throw to the caller.
-        /// </summary>
-        private void SetFieldValue(string value, MutableEntityFieldDescriptor field, Entity entity)
-        {
-            if (field.IsReadOnly)
-                return;
-
-            value = value.Trim();
-
-            switch (field.ACTFieldType)
-            {
-                case NumberFieldType:
-                    try
-                    {
-                        // Int32 only: a text like "12.5" or a value above 2147483647 fails to
-                        // convert and is skipped.
-                        int? intValue;
-                        if (string.IsNullOrEmpty(value))
-                            intValue = null;
-                        else
-                            intValue = Convert.ToInt32(value);
-                        field.SetValue(entity, intValue);
-                    }
-                    catch
-                    {
-                    }
-                    break;
-
-                case YesNoFieldType:
-                    // Blank clears the field. Only text matching one of the resource strings
-                    // counts as true; any other text sets false.
-                    if (string.IsNullOrEmpty(value))
-                    {
-                        field.SetValue(entity, null);
-                    }
-                    else if (value.ToUpper().Equals(GetResourceString(2624)) || value.ToUpper().Equals(GetResourceString(2634)) || value.Equals(GetResourceString(2646)))
-                    {
-                        field.SetValue(entity, true);
-                    }
-                    else
-                    {
-                        field.SetValue(entity, false);
-                    }
-                    break;
-
-                case DateFieldType:
-                case DateTimeFieldType:
-                case TimeFieldType:
-                case AnnualEventFieldType:
-                    DateTime? dateValue;
-                    if (string.IsNullOrEmpty(value))
-                        dateValue = null;
-                    else
-                        dateValue = Convert.ToDateTime(value);
-                    field.SetValue(entity, dateValue);
-                    break;
-
-                case CurrencyFieldType:
-                case DecimalFieldType:
-                    decimal? decimalValue;
-                    if (string.IsNullOrEmpty(value))
-                        decimalValue = null;
-                    else
-                        decimalValue = Convert.ToDecimal(value);
-                    field.SetValue(entity, decimalValue);
-                    break;
-
-                case CharacterFieldType:
-                case InitialCapsFieldType:
-                case LowercaseFieldType:
-                case UppercaseFieldType:
-                case PhoneFieldType:
-                case UrlFieldType:
-                case EmailFieldType:
-                case AddressFieldType:
-                    field.SetValue(entity, value);
-                    break;
             }
         }
 
@@ -717,97 +425,97 @@ namespace PrimaryContactTool.ActPlugin
 
         private static string GetResourceString(int id)
         {
-            return (string)gAbH8KKtHijVNVkKBr.LocalizedStrings.mUpaGMRoJu(id);
+            return (string)StringTable.Get(id);
         }
 
         private static string GetPrimaryMenuCaption()
         {
-            return (string)MainStrings.GetStringOne();
+            return (string)PluginResources.SettingsCaption();
         }
 
         private static string GetPrimaryMenuTooltip()
         {
-            return (string)DialogStrings.GetMessage11();
+            return (string)Messages.SettingsTooltip();
         }
 
         private static Icon GetPrimaryIcon()
         {
-            return (Icon)MainStrings.GetFourthIcon();
+            return (Icon)PluginResources.SettingsIcon();
         }
 
         private static string GetFindDuplicatesCaption()
         {
-            return (string)MainStrings.GetStringTwo();
+            return (string)PluginResources.LookupCaption();
         }
 
         private static string GetFindDuplicatesTooltip()
         {
-            return (string)DialogStrings.GetMessage12();
+            return (string)Messages.LookupTooltip();
         }
 
         private static string GetUpdateCaption()
         {
-            return (string)MainStrings.GetStringFour();
+            return (string)PluginResources.SetPrimaryCaption();
         }
 
         private static string GetUpdateTooltip()
         {
-            return (string)DialogStrings.GetMessage3();
+            return (string)Messages.SetPrimaryTooltip();
         }
 
         private static Icon GetFindDuplicatesIcon()
         {
-            return (Icon)MainStrings.GetSecondIcon();
+            return (Icon)PluginResources.FindDuplicatesIcon();
         }
 
         private static Icon GetDefaultIcon()
         {
-            return (Icon)MainStrings.GetThirdIcon();
+            return (Icon)PluginResources.ToolbarIcon();
         }
 
         private static string GetMessageBoxTitle()
         {
-            return (string)DialogStrings.GetMessage2();
+            return (string)Messages.MessageBoxTitle();
         }
 
         private static string GetNoContactsMessage()
         {
-            return (string)DialogStrings.NOHmefR6ZF();
+            return (string)Messages.NoContactsMessage();
         }
 
         private static string GetDuplicatesFoundFormat()
         {
-            return (string)DialogStrings.GetMessage1();
+            return (string)Messages.ConfirmMessageFormat();
         }
 
         private static string GetUpdateConfirmMessage()
         {
-            return (string)DialogStrings.GetMessage6();
+            return (string)Messages.ExcludedTablesPrompt();
         }
 
         private static string GetCompletedMessage()
         {
-            return (string)DialogStrings.GetMessage17();
+            return (string)Messages.CompletionMessage();
         }
 
         private static string GetConfirmCompanyUpdateMessage()
         {
-            return (string)DialogStrings.GetMessage7();
+            return (string)Messages.ConfirmSetPrimaryPrompt();
         }
 
         private static string GetCompanyMismatchMessage()
         {
-            return (string)DialogStrings.GetMessage16();
+            return (string)Messages.DuplicateMessageFormat();
         }
 
         private static string GetNoCompanyMessage()
         {
-            return (string)DialogStrings.GetMessage15();
+            return (string)Messages.MissingContactMessage();
         }
 
         private static string GetNoContactsFoundMessage()
         {
-            return (string)DialogStrings.GetMessage10();
+            return (string)Messages.NoContactsWarning();
         }
     }
 }

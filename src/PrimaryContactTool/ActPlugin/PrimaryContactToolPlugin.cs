@@ -26,7 +26,7 @@ namespace PrimaryContactTool.ActPlugin
     /// <summary>
     /// Primary Contact Tool - Plugin
     /// </summary>
-    public class PrimaryContactToolPlugin : IPlugin
+    public partial class PrimaryContactToolPlugin : IPlugin
     {
         #region "Private Member(s)"
         

@@ -8,7 +8,7 @@ using Act.UI;
 using Norreren.Util.LinkedContactUpdater.Config;
 using Act.Framework.CustomEntities;
 using Act.Framework.SupplementalFiles;
-using Localization.Dialogs;
+using SPT.Localization;
 
 namespace Norreren.Util.LinkedContactUpdater
 {
@@ -21,20 +21,9 @@ namespace Norreren.Util.LinkedContactUpdater
         /// </summary>
         private const SupplementalType ConfigFileType = (SupplementalType)4;
         private ActApplication Application;
-        /// <summary>
-        /// Load reads this once, so set it before the form is shown. The tables list box is added
-        /// to the form itself, not to tablesGroupBox, so this flag changes only the group box and
-        /// its label.
-        /// </summary>
-        public bool EnableCustomTables { get; set; } = false;
         #endregion
         
         #region New Methods
-        public SettingsForm() {
-            InitializeBase(this);
-            InitializeComponent();
-        }
-        
         private void SettingsForm_Load(object o, EventArgs v)
         {
             try
@@ -421,7 +410,7 @@ namespace Norreren.Util.LinkedContactUpdater
 
         internal static object GetMessageCaption()
         {
-            return DialogStrings.GetMessage2();
+            return Messages.GetMessageCaption();
         }
 
         internal static System.Windows.Forms.DialogResult ShowMessage(object o, object v, System.Windows.Forms.MessageBoxButtons w, System.Windows.Forms.MessageBoxIcon x)
@@ -433,42 +422,42 @@ namespace Norreren.Util.LinkedContactUpdater
 
         internal static object GetTablesGroupText()
         {
-            return DialogStrings.GetMessage5();
+            return Messages.GetTablesGroupText();
         }
 
         internal static object GetTablesHintText()
         {
-            return DialogStrings.GetTablesHint();
+            return Messages.GetTablesInfoText();
         }
 
         internal static object GetOkButtonText()
         {
-            return DialogStrings.GetMessage14();
+            return Messages.GetSaveButtonText();
         }
 
         internal static object GetCancelButtonText()
         {
-            return DialogStrings.Cancel;
+            return Messages.Cancel;
         }
 
         internal static object GetOptionsGroupText()
         {
-            return DialogStrings.GetMessage9();
+            return Messages.GetOptionsGroupText();
         }
 
         internal static object GetCaptionLabelText()
         {
-            return DialogStrings.GetMessage18();
+            return Messages.GetCaptionLabelText();
         }
 
         internal static object GetCopyRecordsText()
         {
-            return DialogStrings.GetMessage4();
+            return Messages.GetCopyRecordText();
         }
 
         internal static object GetFormTitle()
         {
-            return DialogStrings.GetMessage13();
+            return Messages.GetFormText();
         }
 
         internal static object GetCheckedItems(object o)

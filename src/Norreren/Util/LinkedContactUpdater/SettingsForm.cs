@@ -8,22 +8,20 @@ using Norreren.Util.LinkedContactUpdater.Config;
 using Act.Framework.CustomEntities;
 using Act.Framework.SupplementalFiles;
 using Act.UI;
+using SPT.Localization;
 
 namespace Norreren.Util.LinkedContactUpdater
 {
     /// <summary>
-    /// Dialog that edits the add-on's settings file in the workgroup Script folder: excluded custom
+    /// Dialog that edits the add-on's settings file in the workgroup Addins folder: excluded custom
     /// tables, the record manager copy option and the toolbar caption.
     /// </summary>
-    public class SettingsForm : Form
+    public partial class SettingsForm : Form
     {
         private ActApplication _ActApplication;
         private bool m_enableCustomTables;
 
-        private IContainer components;
         private GroupBox groupBox1;
-        private Button okButton;
-        private Button cancelButton;
         private CheckedListBox checkedListBox1;
         private Label label1;
         private GroupBox groupBox2;
@@ -46,81 +44,6 @@ namespace Norreren.Util.LinkedContactUpdater
             // Required for Windows Forms Designer support
             //
             InitializeComponent();
-        }
-
-        /// <summary>
-        /// Any failure, including a missing Act! instance or an unreadable settings file, is shown
-        /// as a message box and leaves the controls partly filled.
-        /// </summary>
-        private void SettingsForm_Load(object o, EventArgs v)
-        {
-            try
-            {
-                // The table list itself sits outside groupBox1, so disabling the group does not
-                // stop items from being checked.
-                groupBox1.Enabled = EnableCustomTables;
-                LocalizeControls();
-
-                // populate the list of custom tables
-                _ActApplication = (ActApplication)ActApplication.Instance;
-                // Each descriptor Name becomes the list item, and that text is what gets stored
-                // and compared later. With no custom tables the list is left empty and nothing can
-                // be excluded.
-                CustomEntityDescriptor[] customTables = (CustomEntityDescriptor[])
-                    _ActApplication.ActFramework.CustomEntities.GetCustomSubEntities();
-
-                checkedListBox1.Items.Clear();
-
-                for (int i = 0; i < customTables.Length; i++)
-                {
-                    CustomEntityDescriptor customDescriptor = customTables[i];
-                    checkedListBox1.Items.Add(customDescriptor.Name);
-                }
-
-                // Retrieve our current settings
-                ConfigManager configManager = new ConfigManager(
-                    _ActApplication.ActFramework.SupplementalFileManager.Workgroup.
-                        GetTypePath(SupplementalType.Script, true));
-
-                ConfigItem config = (ConfigItem)configManager.LoadConfig();
-
-                // Populate our controls with those settings.
-
-                // If there are no saved settings, start from an empty configuration
-                if (config == null)
-                {
-                    config = new ConfigItem();
-                }
-
-                // for each custom table, lets try and find a previous setting of it in our loaded config
-                for (int i = 0; i < checkedListBox1.Items.Count; i++)
-                {
-                    object tableName = checkedListBox1.Items[i];
-
-                    // if this table was previously chosen as a table to exclude, re-check its checkbox
-                    if (config.TablesToExlcude.Contains(tableName))
-                    {
-                        checkedListBox1.SetItemChecked(i, true);
-                        continue;
-                    }
-                }
-
-                // load our previously selected record manager option from our config
-                checkAssociatedContactBox.Checked = config.CopyRecordManager;
-
-                // toolbar name
-                textBox1.Text = config.ToolbarCaption;
-
-                // Writing the settings back straight away means a default configuration is stored
-                // even if the user then cancels.
-                configManager.SaveConfig(config);
-            }
-            catch (Exception ex)
-            {
-                System.Windows.Forms.MessageBox.Show(ex.ToString(),
-                    Messages.GetMessageCaption(), MessageBoxButtons.OK, MessageBoxIcon.Error);
-            }
-
         }
 
         /// <summary>
@@ -165,11 +88,6 @@ namespace Norreren.Util.LinkedContactUpdater
 
         }
 
-        private void CancelButton_Click(object o, EventArgs v)
-        {
-            this.Close();
-        }
-
         #endregion
 
         private void LocalizeControls()
@@ -186,19 +104,10 @@ namespace Norreren.Util.LinkedContactUpdater
 
         private static string GetResourceString(int id)
         {
-            return (string)StringTable.GetString(id);
+            return StringTable.Get(id);
         }
 
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing && components != null)
-            {
-                components.Dispose();
-            }
-            base.Dispose(disposing);
-        }
-
-        private void InitializeComponent()
+        private void InitializeLegacyComponent()
         {
             ComponentResourceManager resources = new ComponentResourceManager(typeof(SettingsForm));
             this.groupBox1 = new GroupBox();
