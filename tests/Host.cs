@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -46,18 +47,39 @@ namespace PrimaryContactTool.Tests
             contact.Update();
         }
 
-        /// <summary>Runs the body on a UI thread of its own, as the host runs the plug-in.</summary>
+        /// <summary>
+        /// The one UI thread of all tests, as the host has one: Mono's WinForms hands a background
+        /// worker's events to the first thread that ran a form.
+        /// </summary>
+        private static readonly BlockingCollection<Action> uiWork = StartUiThread();
+
+        private static BlockingCollection<Action> StartUiThread()
+        {
+            var work = new BlockingCollection<Action>();
+            var thread = new Thread(() =>
+            {
+                foreach (Action action in work.GetConsumingEnumerable())
+                    action();
+            }) { IsBackground = true };
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            return work;
+        }
+
+        /// <summary>Runs the body on the UI thread, as the host runs the plug-in.</summary>
         public static void OnUiThread(Action body)
         {
             Exception error = null;
-            var thread = new Thread(() =>
+            using (var done = new ManualResetEventSlim())
             {
-                try { body(); }
-                catch (Exception e) { error = e; }
-            });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            thread.Join();
+                uiWork.Add(() =>
+                {
+                    try { body(); }
+                    catch (Exception e) { error = e; }
+                    finally { done.Set(); }
+                });
+                done.Wait();
+            }
             if (error != null)
                 ExceptionDispatchInfo.Capture(error).Throw();
         }

@@ -128,7 +128,8 @@ namespace PrimaryContactTool
         private void sourceWorker_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
             // Runs on the UI thread via ProgressChanged, so the label can be set directly here.
-            lbl_CountMessage.Text = string.Format($"{e.ProgressPercentage.ToString()}% {Strings.PrimaryContactsProgress}: {progressBarMax.ToString()}");
+            pb_Progress.Value = e.ProgressPercentage;
+            lbl_CountMessage.Text = string.Format(Strings.PrimaryContactsProgress, e.ProgressPercentage, progressBarMax);
         }
 
         /// <summary>
@@ -210,8 +211,8 @@ namespace PrimaryContactTool
                 progress++;
 
                 // ReportProgress is passed the running count, not a percentage; since the bar's
-                // Maximum is the contact count, the bar fills exactly, but the label shows the
-                // count before its "%" sign (e.g. 30 of 120 reads "30%").
+                // Maximum is the contact count, the bar fills exactly, and the label shows the
+                // count out of the total (e.g. "30 of 120").
                 bkWorker.ReportProgress(progress);
 
                 if (slowMode)
