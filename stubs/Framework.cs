@@ -270,7 +270,7 @@ namespace Act.Framework.Companies
             NameField = DefineField("Name", "Company", FieldDataType.Character);
         }
 
-        public CompanyFieldDescriptor DefineField(string realName, string displayName, FieldDataType type)
+        private CompanyFieldDescriptor DefineField(string realName, string displayName, FieldDataType type)
         {
             CompanyFieldDescriptor field = new CompanyFieldDescriptor(realName, displayName, type);
             fields.Add(field);

@@ -172,7 +172,6 @@ namespace Act.UI.Core
 
         public string Name { get; protected set; }
         public string Text { get; set; }
-        public string ToolTipText { get; set; }
         public Icon Icon { get; set; }
         public ItemDisplayStyle DisplayStyle { get; set; }
         public bool HasSeparator { get; set; }
@@ -185,6 +184,7 @@ namespace Act.UI.Core
 
         public void RemoveSubItem(CommandBarControl control) => SubItems.Remove(control);
 
+        /// <summary>What the host does when the user clicks the control.</summary>
         public void PerformClick() => Click?.Invoke(this, EventArgs.Empty);
     }
 
@@ -193,7 +193,6 @@ namespace Act.UI.Core
         public CommandBarButton(string text, string toolTipText, Icon icon, string name, string category)
         {
             Text = text;
-            ToolTipText = toolTipText;
             Icon = icon;
             Name = name;
         }
