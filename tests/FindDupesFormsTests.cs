@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
@@ -14,7 +15,7 @@ namespace PrimaryContactTool.Tests
         private int progressValue;
 
         /// <summary>Shows the search as the plug-in's command does; the action runs once it is shown.</summary>
-        private List<string> Search(System.Action<Form> whenShown = null)
+        private List<string> Search(Action<Form> whenShown = null)
         {
             List<string> boxes = null;
             Host.OnUiThread(() =>
