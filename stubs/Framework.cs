@@ -243,8 +243,6 @@ namespace Act.Framework.Companies
             if (!framework.Companies.All.Contains(this))
                 framework.Companies.All.Add(this);
         }
-
-        public override string ToString() => Name;
     }
 
     public class CompanyList : List<Company>
