@@ -265,14 +265,8 @@ namespace Act.Framework.Companies
         internal CompanyManager(ActFramework framework)
         {
             this.framework = framework;
-            NameField = DefineField("Name", "Company", FieldDataType.Character);
-        }
-
-        private CompanyFieldDescriptor DefineField(string realName, string displayName, FieldDataType type)
-        {
-            CompanyFieldDescriptor field = new CompanyFieldDescriptor(realName, displayName, type);
-            fields.Add(field);
-            return field;
+            NameField = new CompanyFieldDescriptor("Name", "Company", FieldDataType.Character);
+            fields.Add(NameField);
         }
 
         public Company CreateCompany() => new Company(framework);
