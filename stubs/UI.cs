@@ -214,7 +214,7 @@ namespace Act.UI.Core
 
         public void Add(CommandBarControl control) => controls.Add(control);
 
-        public void Remove(CommandBarControl control) => controls.RemoveAll(c => c.Name == control.Name);
+        public void Remove(CommandBarControl control) => controls.Remove(control);
 
         private static CommandBarControl Find(IEnumerable<CommandBarControl> list, string name)
         {

@@ -166,7 +166,7 @@ namespace PrimaryContactTool.ActPlugin
             // Removes an earlier copy so the same key is not added to the bar twice.
             if (this._cmdBar.ControlCollection.Contains(_keyCommand))
             {
-                this._cmdBar.ControlCollection.Remove(_settingsDialog);
+                this._cmdBar.ControlCollection.Remove(this._cmdBar.ControlCollection[_keyCommand]);
             }
 
             this._cmdBar.ControlCollection.Add(this._settingsDialog);

@@ -217,7 +217,7 @@ namespace PrimaryContactTool.ActPlugin
 
             //check if control exists in command bar collection before removing
             if (m_commandBar.ControlCollection.Contains(propertyName))
-                m_commandBar.ControlCollection.Remove(m_contactButton);
+                m_commandBar.ControlCollection.Remove(m_commandBar.ControlCollection[propertyName]);
 
             m_commandBar.ControlCollection.Add(m_contactButton);
 
