@@ -88,7 +88,7 @@ namespace PrimaryContactTool.ActPlugin
 
                 this.RegisterChildButton(GetFindDuplicatesCaption(), GetFindDuplicatesTooltip(), GetPrimaryIcon(), false, new CommandHandler(this.ShowPrimaryContacts_Command), 3, false);
                 this.RegisterChildButton(GetUpdateCaption(), GetUpdateTooltip(), null, false, new CommandHandler(this.UpdateContacts_Command), 0, false);
-                this.RegisterChildButton("FindDupes", SPT.Localization.Strings.FindDuplicatePrimaryContacts, GetFindDuplicatesIcon(), false, new CommandHandler(this.ProcessDupes_Command), 0, false);
+                this.RegisterChildButton(GetResourceString(2116), SPT.Localization.Strings.FindDuplicatePrimaryContacts, GetFindDuplicatesIcon(), false, new CommandHandler(this.ProcessDupes_Command), 0, false);
 
                 this.LoadFavField();
             }
@@ -254,7 +254,8 @@ namespace PrimaryContactTool.ActPlugin
         {
             this._app.RevokeCommand(alias);
             CommandBarControl control = this._app.Explorer.CommandBarCollection["WCM_MENU"].ControlCollection[alias];
-            this._app.Explorer.CommandBarCollection["WCM_MENU"].ControlCollection[TrimViewName(alias)].RemoveSubItem(control);
+            if (control != null)
+                this._app.Explorer.CommandBarCollection["WCM_MENU"].ControlCollection[TrimViewName(alias)].RemoveSubItem(control);
         }
 
         #endregion
@@ -420,7 +421,7 @@ namespace PrimaryContactTool.ActPlugin
             this.UnregisterCommand(GetPrimaryMenuCaption());
             this.UnregisterCommand(GetFindDuplicatesCaption());
             this.UnregisterCommand(GetUpdateCaption());
-            this.UnregisterCommand("FindDupes");
+            this.UnregisterCommand(GetResourceString(2116));
         }
 
         private static string GetResourceString(int id)

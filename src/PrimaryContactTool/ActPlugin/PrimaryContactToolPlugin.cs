@@ -739,7 +739,8 @@ namespace PrimaryContactTool.ActPlugin
             m_actApp.RevokeCommand(tool);
 
             CommandBarControl control = m_actApp.Explorer.CommandBarCollection[StringTable.Get(2688)].ControlCollection[tool];
-            m_actApp.Explorer.CommandBarCollection[StringTable.Get(2688)].ControlCollection[GetParentMenuName(tool)].RemoveSubItem(control);
+            if (control != null)
+                m_actApp.Explorer.CommandBarCollection[StringTable.Get(2688)].ControlCollection[GetParentMenuName(tool)].RemoveSubItem(control);
         }
 
         /// <summary>
