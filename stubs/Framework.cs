@@ -367,7 +367,7 @@ namespace Act.Framework.Lookups
 {
     public enum LogicalOperator { And = 0, NONE }
 
-    public enum OperatorEnum { EqualTo = 3, EQUAL = EqualTo, BeginWith = 5 }
+    public enum OperatorEnum { EqualTo = 3, EQUAL = EqualTo }
 
     public class CriteriaColumn
     {
@@ -383,22 +383,17 @@ namespace Act.Framework.Lookups
     public class Criteria
     {
         private readonly CriteriaColumn column;
-        private readonly OperatorEnum operation;
         private readonly string value;
 
         public Criteria(LogicalOperator logic, int openParentheses, int closeParentheses, CriteriaColumn column, OperatorEnum operation, object value)
         {
             this.column = column;
-            this.operation = operation;
             this.value = Convert.ToString(value);
         }
 
         internal bool Matches(Entity entity)
         {
-            string text = Convert.ToString(column.Field.GetValue(entity));
-            if (operation == OperatorEnum.BeginWith)
-                return text.StartsWith(value, StringComparison.OrdinalIgnoreCase);
-            return string.Equals(text, value, StringComparison.OrdinalIgnoreCase);
+            return string.Equals(Convert.ToString(column.Field.GetValue(entity)), value, StringComparison.OrdinalIgnoreCase);
         }
     }
 

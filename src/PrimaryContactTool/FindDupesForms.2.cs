@@ -80,6 +80,7 @@ namespace PrimaryContactTool
 
         void backgroundWorker1_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
+            _progressBar.Value = e.ProgressPercentage;
             _labelStatus.Text = String.Format(Strings.PrimaryContactsProgress, e.ProgressPercentage, _contactCount, Strings.PrimaryContactsProgress);
         }
 
@@ -198,7 +199,7 @@ namespace PrimaryContactTool
             CriteriaColumn cc = _activeConnection.ActFramework.Lookups.GetCriteriaColumn(mefd);
             Criteria[] criteria = new Criteria[]
             {
-                new Criteria(LogicalOperator.And, 0, 0, cc, OperatorEnum.BeginWith, email)
+                new Criteria(LogicalOperator.And, 0, 0, cc, OperatorEnum.EQUAL, email)
             };
 
             ContactList cl = (ContactList)_activeConnection.ActFramework.Lookups.LookupContactsReplace(criteria, true, true).GetContacts(new SortCriteria[]{});

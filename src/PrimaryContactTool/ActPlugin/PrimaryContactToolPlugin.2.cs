@@ -187,7 +187,8 @@ namespace PrimaryContactTool.ActPlugin
                 if (settingsDialog.ShowDialog() == DialogResult.OK)
                 {
                     _cfgItem = (ConfigItem)_mgr.LoadConfig();
-                    _settingsDialog.Text = _cfgItem.ToolbarCaption;
+                    if (_settingsDialog != null)
+                        _settingsDialog.Text = _cfgItem.ToolbarCaption;
                 }
             }
         }
