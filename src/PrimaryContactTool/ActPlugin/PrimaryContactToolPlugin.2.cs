@@ -41,14 +41,14 @@ namespace PrimaryContactTool.ActPlugin
         private const FieldDataType EmailFieldType = (FieldDataType)16;
         private const FieldDataType AddressFieldType = (FieldDataType)17;
 
-        private const LogicalOperator CompanyLookupLogic = (LogicalOperator)0;
-        private const OperatorEnum CompanyLookupOperator = (OperatorEnum)3;
+        private const LogicalOperator CompanyLookupLogic = LogicalOperator.And;
+        private const OperatorEnum CompanyLookupOperator = OperatorEnum.EqualTo;
 
         private ActApplication _app;
         private MutableEntityFieldDescriptor _fav;
-        private CommandBarButton _settingsDialog;
+        private CommandBarButton _contactButton;
         private CommandBar _cmdBar;
-        private string _keyCommand;
+        private string _buttonKey;
         private ConfigManager _mgr;
         private ConfigItem _cfgItem;
         private List<CommandBarButton> _mainButtons;
@@ -68,14 +68,14 @@ namespace PrimaryContactTool.ActPlugin
 
                 // Remove each handler before adding it, so logging on again does not fire them
                 // twice.
-                _app.ViewLoaded -= new ViewEventHandler(__app_ViewLoaded1);
-                _app.ViewLoaded += new ViewEventHandler(__app_ViewLoaded1);
+                _app.ViewLoaded -= new ViewEventHandler(AddToolbarButton);
+                _app.ViewLoaded += new ViewEventHandler(AddToolbarButton);
                 _app.ViewLoaded -= new ViewEventHandler(_app_ViewLoaded);
                 _app.ViewLoaded += new ViewEventHandler(_app_ViewLoaded);
 
                 _mgr = new ConfigManager(_app.ActFramework.SupplementalFileManager.Workgroup.GetTypePath(SupplementalType.CompanionFile, true));
 
-                this._cfgItem = (ConfigItem)_mgr.LoadConfig();
+                this._cfgItem = _mgr.LoadConfig();
                 if (this._cfgItem == null)
                     this._cfgItem = new ConfigItem();
 
@@ -83,11 +83,11 @@ namespace PrimaryContactTool.ActPlugin
                 // Only managers and administrators get the settings entry.
                 if (currentRoleID == this._app.ActFramework.Roles.Role_Manager.RoleID || currentRoleID == this._app.ActFramework.Roles.Role_Administrator.RoleID)
                 {
-                    this.RegisterChildButton(GetPrimaryMenuCaption(), GetPrimaryMenuTooltip(), GetPrimaryIcon(), false, new CommandHandler(this.Settings), 0, true);
+                    this.RegisterChildButton(GetSettingsCaption(), GetSettingsTooltip(), GetSettingsIcon(), false, new CommandHandler(this.Settings), 0, true);
                 }
 
-                this.RegisterChildButton(GetFindDuplicatesCaption(), GetFindDuplicatesTooltip(), GetPrimaryIcon(), false, new CommandHandler(this.ShowPrimaryContacts_Command), 3, false);
-                this.RegisterChildButton(GetUpdateCaption(), GetUpdateTooltip(), null, false, new CommandHandler(this.UpdateContacts_Command), 0, false);
+                this.RegisterChildButton(GetLookupCaption(), GetLookupTooltip(), GetSettingsIcon(), false, new CommandHandler(this.ShowPrimaryContacts_Command), 3, false);
+                this.RegisterChildButton(GetSetPrimaryCaption(), GetSetPrimaryTooltip(), null, false, new CommandHandler(this.UpdateContacts_Command), 0, false);
                 this.RegisterChildButton(GetResourceString(2116), SPT.Localization.Strings.FindDuplicatePrimaryContacts, GetFindDuplicatesIcon(), false, new CommandHandler(this.ProcessDupes_Command), 0, false);
 
                 this.LoadFavField();
@@ -148,34 +148,34 @@ namespace PrimaryContactTool.ActPlugin
         /// Adds the toolbar button once, on the first view that is not the contact navigation view,
         /// and then unsubscribes itself.
         /// </summary>
-        private void __app_ViewLoaded1(object sender, ViewEventArgs e)
+        private void AddToolbarButton(object sender, ViewEventArgs e)
         {
             if (e.View.GetType().FullName == "Act.UI.Contacts.NavigationView")
                 return;
 
-            _keyCommand = "PrimaryContactTool_Menu_";
+            _buttonKey = "PrimaryContactTool_Menu_";
 
-            this._settingsDialog = new CommandBarButton(_cfgItem.ToolbarCaption, "", null, _keyCommand, string.Empty);
-            this._settingsDialog.DisplayStyle = CommandBarControl.ItemDisplayStyle.Image;
-            this._settingsDialog.Icon = GetDefaultIcon();
-            this._settingsDialog.Click += new CommandBarControl.ItemClicked(this._settingsDialog_Click);
+            this._contactButton = new CommandBarButton(_cfgItem.ToolbarCaption, "", null, _buttonKey, string.Empty);
+            this._contactButton.DisplayStyle = CommandBarControl.ItemDisplayStyle.Image;
+            this._contactButton.Icon = GetToolbarIcon();
+            this._contactButton.Click += new CommandBarControl.ItemClicked(this._contactButton_Click);
 
             CommandBar viewBar = (CommandBar)((IView)e.View).GetCommandBarCollection()[0];
             this._cmdBar = this._app.Explorer.CommandBarCollection[viewBar.Name];
 
             // Removes an earlier copy so the same key is not added to the bar twice.
-            if (this._cmdBar.ControlCollection.Contains(_keyCommand))
+            if (this._cmdBar.ControlCollection.Contains(_buttonKey))
             {
-                this._cmdBar.ControlCollection.Remove(this._cmdBar.ControlCollection[_keyCommand]);
+                this._cmdBar.ControlCollection.Remove(this._cmdBar.ControlCollection[_buttonKey]);
             }
 
-            this._cmdBar.ControlCollection.Add(this._settingsDialog);
+            this._cmdBar.ControlCollection.Add(this._contactButton);
 
             // Hiding and showing the bar again makes it redraw with the new button.
             this._cmdBar.IsVisible = false;
             this._cmdBar.IsVisible = true;
 
-            _app.ViewLoaded -= new ViewEventHandler(__app_ViewLoaded1);
+            _app.ViewLoaded -= new ViewEventHandler(AddToolbarButton);
         }
 
         #endregion
@@ -186,16 +186,16 @@ namespace PrimaryContactTool.ActPlugin
             {
                 if (settingsDialog.ShowDialog() == DialogResult.OK)
                 {
-                    _cfgItem = (ConfigItem)_mgr.LoadConfig();
-                    if (_settingsDialog != null)
-                        _settingsDialog.Text = _cfgItem.ToolbarCaption;
+                    _cfgItem = _mgr.LoadConfig();
+                    if (_contactButton != null)
+                        _contactButton.Text = _cfgItem.ToolbarCaption;
                 }
             }
         }
 
         #region Methods
 
-        private void RegisterChildButton(String alias, String text, System.Drawing.Icon icon, Boolean hasSep, CommandHandler handler, Int32 subItem = 0, Boolean removeSettings = false)
+        private void RegisterChildButton(String alias, String text, System.Drawing.Icon icon, Boolean hasSep, CommandHandler handler, Int32 menuPosition = 0, Boolean isAlwaysVisible = false)
         {
             try
             {
@@ -208,28 +208,28 @@ namespace PrimaryContactTool.ActPlugin
 
                 // The parent menu key is the alias cut before its last "Menubar". An alias without
                 // it makes Substring throw, and the empty catch then skips the button.
-                CommandBarControl parentMenu = this._app.Explorer.CommandBarCollection["WCM_MENU"].ControlCollection[TrimViewName(alias)];
+                CommandBarControl parentMenu = this._app.Explorer.CommandBarCollection["WCM_MENU"].ControlCollection[GetParentMenuKey(alias)];
 
-                CommandBarButton _customExportChildBtn = new CommandBarButton(text, text, null, alias, null, null);
-                _customExportChildBtn.DisplayStyle = CommandBarControl.ItemDisplayStyle.Image;
+                CommandBarButton childButton = new CommandBarButton(text, text, null, alias, null, null);
+                childButton.DisplayStyle = CommandBarControl.ItemDisplayStyle.Image;
                 if (icon != null)
-                    _customExportChildBtn.Icon = icon;
-                _customExportChildBtn.HasSeparator = hasSep;
+                    childButton.Icon = icon;
+                childButton.HasSeparator = hasSep;
 
                 this._app.RegisterCommand(alias, new CommandHandler(handler), Act.UI.RegisterType.AllViews);
 
-                if (subItem == 0)
+                if (menuPosition == 0)
                 {
-                    parentMenu.AddSubItem(_customExportChildBtn);
+                    parentMenu.AddSubItem(childButton);
                 }
                 else
                 {
-                    parentMenu.AddSubItem(_customExportChildBtn, subItem);
+                    parentMenu.AddSubItem(childButton, menuPosition);
                 }
 
-                if (!removeSettings)
+                if (!isAlwaysVisible)
                 {
-                    _mainButtons.Add(_customExportChildBtn);
+                    _mainButtons.Add(childButton);
                 }
             }
             catch
@@ -246,7 +246,7 @@ namespace PrimaryContactTool.ActPlugin
         /// <summary>
         /// Throws when the name does not contain "Menubar".
         /// </summary>
-        private String TrimViewName(String name)
+        private String GetParentMenuKey(String name)
         {
             return name.Substring(0, name.LastIndexOf("Menubar"));
         }
@@ -256,7 +256,7 @@ namespace PrimaryContactTool.ActPlugin
             this._app.RevokeCommand(alias);
             CommandBarControl control = this._app.Explorer.CommandBarCollection["WCM_MENU"].ControlCollection[alias];
             if (control != null)
-                this._app.Explorer.CommandBarCollection["WCM_MENU"].ControlCollection[TrimViewName(alias)].RemoveSubItem(control);
+                this._app.Explorer.CommandBarCollection["WCM_MENU"].ControlCollection[GetParentMenuKey(alias)].RemoveSubItem(control);
         }
 
         #endregion
@@ -273,28 +273,28 @@ namespace PrimaryContactTool.ActPlugin
                     return;
                 }
 
-                if (MessageBox.Show(string.Format(GetDuplicatesFoundFormat(), contacts.Count), GetMessageBoxTitle(), MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes)
+                if (MessageBox.Show(string.Format(GetConfirmMessageFormat(), contacts.Count), GetMessageBoxTitle(), MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes)
                     return;
 
-                bool copyRM = false;
-                // The record manager prompt is shown only with a license and when fewer tables are
+                bool relinkToPrimary = false;
+                // The relink prompt is shown only with a license and when fewer tables are
                 // excluded than there are sub-entity tables, so at least one table is relinked.
                 if (this.hasLic)
                 {
                     CustomEntityDescriptor[] subEntities = _app.ActFramework.CustomEntities.GetCustomSubEntities();
                     int totalTables = subEntities == null ? 0 : subEntities.Length;
 
-                    _cfgItem = ((ConfigItem)_mgr.LoadConfig());
+                    _cfgItem = _mgr.LoadConfig();
                     // When the config or its list is null, the lifted comparison gives false, so
                     // there is no prompt.
                     if (_cfgItem?.TablesToExlcude?.Count < totalTables)
-                        if (MessageBox.Show(GetUpdateConfirmMessage(), GetMessageBoxTitle(), MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
-                            copyRM = true;
+                        if (MessageBox.Show(GetExcludedTablesPrompt(), GetMessageBoxTitle(), MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
+                            relinkToPrimary = true;
                 }
 
                 foreach (Contact c in contacts)
                 {
-                    this.SetPrimaryContact(c.ID, copyRM);
+                    this.SetPrimaryContact(c.ID, relinkToPrimary);
                 }
 
                 MessageBox.Show(GetCompletedMessage(), GetMessageBoxTitle(), MessageBoxButtons.OK, MessageBoxIcon.Information);
@@ -305,7 +305,7 @@ namespace PrimaryContactTool.ActPlugin
             }
         }
 
-        private void _settingsDialog_Click(object sender, EventArgs e)
+        private void _contactButton_Click(object sender, EventArgs e)
         {
             try
             {
@@ -313,24 +313,24 @@ namespace PrimaryContactTool.ActPlugin
                 SendKeys.SendWait(GetResourceString(2616));
 
                 Contact contact = _app.ApplicationState.CurrentContact;
-                bool copyRM = false;
+                bool relinkToPrimary = false;
 
                 if (this.hasLic)
                 {
                     CustomEntityDescriptor[] subEntities = _app.ActFramework.CustomEntities.GetCustomSubEntities();
                     int totalTables = subEntities == null ? 0 : subEntities.Length;
 
-                    _cfgItem = ((ConfigItem)_mgr.LoadConfig());
+                    _cfgItem = _mgr.LoadConfig();
                     if (_cfgItem?.TablesToExlcude?.Count < totalTables)
-                        if (MessageBox.Show(GetConfirmCompanyUpdateMessage(), GetMessageBoxTitle(), MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
-                            copyRM = true;
+                        if (MessageBox.Show(GetConfirmSetPrimaryPrompt(), GetMessageBoxTitle(), MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
+                            relinkToPrimary = true;
                 }
 
                 // Throws NullReferenceException when no contact is current; the catch shows the
                 // message.
-                this.SetPrimaryContact(contact.ID, copyRM);
+                this.SetPrimaryContact(contact.ID, relinkToPrimary);
 
-                MessageBox.Show(string.Format(GetCompanyMismatchMessage(), contact, contact.Company), GetMessageBoxTitle(), MessageBoxButtons.OK, MessageBoxIcon.Information);
+                MessageBox.Show(string.Format(GetPrimaryContactSetFormat(), contact, contact.Company), GetMessageBoxTitle(), MessageBoxButtons.OK, MessageBoxIcon.Information);
 
                 _app.RefreshView(_app.CurrentViewName);
             }
@@ -419,105 +419,105 @@ namespace PrimaryContactTool.ActPlugin
         /// </summary>
         private void OnBeforeLogoff(object o, EventArgs v)
         {
-            this.UnregisterCommand(GetPrimaryMenuCaption());
-            this.UnregisterCommand(GetFindDuplicatesCaption());
-            this.UnregisterCommand(GetUpdateCaption());
+            this.UnregisterCommand(GetSettingsCaption());
+            this.UnregisterCommand(GetLookupCaption());
+            this.UnregisterCommand(GetSetPrimaryCaption());
             this.UnregisterCommand(GetResourceString(2116));
         }
 
         private static string GetResourceString(int id)
         {
-            return (string)StringTable.Get(id);
+            return StringTable.Get(id);
         }
 
-        private static string GetPrimaryMenuCaption()
+        private static string GetSettingsCaption()
         {
-            return (string)PluginResources.SettingsCaption();
+            return PluginResources.SettingsCaption();
         }
 
-        private static string GetPrimaryMenuTooltip()
+        private static string GetSettingsTooltip()
         {
-            return (string)Messages.SettingsTooltip();
+            return Messages.SettingsTooltip();
         }
 
-        private static Icon GetPrimaryIcon()
+        private static Icon GetSettingsIcon()
         {
-            return (Icon)PluginResources.SettingsIcon();
+            return PluginResources.SettingsIcon();
         }
 
-        private static string GetFindDuplicatesCaption()
+        private static string GetLookupCaption()
         {
-            return (string)PluginResources.LookupCaption();
+            return PluginResources.LookupCaption();
         }
 
-        private static string GetFindDuplicatesTooltip()
+        private static string GetLookupTooltip()
         {
-            return (string)Messages.LookupTooltip();
+            return Messages.LookupTooltip();
         }
 
-        private static string GetUpdateCaption()
+        private static string GetSetPrimaryCaption()
         {
-            return (string)PluginResources.SetPrimaryCaption();
+            return PluginResources.SetPrimaryCaption();
         }
 
-        private static string GetUpdateTooltip()
+        private static string GetSetPrimaryTooltip()
         {
-            return (string)Messages.SetPrimaryTooltip();
+            return Messages.SetPrimaryTooltip();
         }
 
         private static Icon GetFindDuplicatesIcon()
         {
-            return (Icon)PluginResources.FindDuplicatesIcon();
+            return PluginResources.FindDuplicatesIcon();
         }
 
-        private static Icon GetDefaultIcon()
+        private static Icon GetToolbarIcon()
         {
-            return (Icon)PluginResources.ToolbarIcon();
+            return PluginResources.ToolbarIcon();
         }
 
         private static string GetMessageBoxTitle()
         {
-            return (string)Messages.MessageBoxTitle();
+            return Messages.MessageBoxTitle();
         }
 
         private static string GetNoContactsMessage()
         {
-            return (string)Messages.NoContactsMessage();
+            return Messages.NoContactsMessage();
         }
 
-        private static string GetDuplicatesFoundFormat()
+        private static string GetConfirmMessageFormat()
         {
-            return (string)Messages.ConfirmMessageFormat();
+            return Messages.ConfirmMessageFormat();
         }
 
-        private static string GetUpdateConfirmMessage()
+        private static string GetExcludedTablesPrompt()
         {
-            return (string)Messages.ExcludedTablesPrompt();
+            return Messages.ExcludedTablesPrompt();
         }
 
         private static string GetCompletedMessage()
         {
-            return (string)Messages.CompletionMessage();
+            return Messages.CompletionMessage();
         }
 
-        private static string GetConfirmCompanyUpdateMessage()
+        private static string GetConfirmSetPrimaryPrompt()
         {
-            return (string)Messages.ConfirmSetPrimaryPrompt();
+            return Messages.ConfirmSetPrimaryPrompt();
         }
 
-        private static string GetCompanyMismatchMessage()
+        private static string GetPrimaryContactSetFormat()
         {
-            return (string)Messages.DuplicateMessageFormat();
+            return Messages.PrimaryContactSetFormat();
         }
 
         private static string GetNoCompanyMessage()
         {
-            return (string)Messages.MissingContactMessage();
+            return Messages.NoCompanyMessageFormat();
         }
 
         private static string GetNoContactsFoundMessage()
         {
-            return (string)Messages.NoContactsWarning();
+            return Messages.NoContactsWarning();
         }
     }
 }

@@ -34,7 +34,7 @@ namespace PrimaryContactTool.ActPlugin
         private MutableEntityFieldDescriptor m_FavField = null;
         private CommandBarButton m_contactButton;
         private CommandBar m_commandBar;
-        private string propertyName;
+        private string buttonKey;
         private ConfigManager _cm;
         private ConfigItem _configitem;
         private List<CommandBarButton> m_ControlButtons;
@@ -203,10 +203,10 @@ namespace PrimaryContactTool.ActPlugin
 
             // This name identifies the toolbar button, so the existing one can be found and
             // replaced instead of added twice.
-            propertyName = StringTable.Get(2504);
+            buttonKey = StringTable.Get(2504);
 
             //build our toolbar button
-            m_contactButton = new CommandBarButton(_configitem.ToolbarCaption, "", null, propertyName, string.Empty);
+            m_contactButton = new CommandBarButton(_configitem.ToolbarCaption, "", null, buttonKey, string.Empty);
             m_contactButton.DisplayStyle = CommandBarControl.ItemDisplayStyle.ImageAndText;
             m_contactButton.Icon = PluginResources.ToolbarIcon();
             m_contactButton.Click += new CommandBarControl.ItemClicked(ContactButton_Click);
@@ -216,8 +216,8 @@ namespace PrimaryContactTool.ActPlugin
             m_commandBar = m_actApp.Explorer.CommandBarCollection[cb.Name];
 
             //check if control exists in command bar collection before removing
-            if (m_commandBar.ControlCollection.Contains(propertyName))
-                m_commandBar.ControlCollection.Remove(m_commandBar.ControlCollection[propertyName]);
+            if (m_commandBar.ControlCollection.Contains(buttonKey))
+                m_commandBar.ControlCollection.Remove(m_commandBar.ControlCollection[buttonKey]);
 
             m_commandBar.ControlCollection.Add(m_contactButton);
 
@@ -317,7 +317,7 @@ namespace PrimaryContactTool.ActPlugin
 
                 SetPrimaryContact(contact.ID, enforceExclusions);
 
-                MessageBox.Show(string.Format(Messages.DuplicateMessageFormat(), contact, contact.Company), Messages.MessageBoxTitle(), MessageBoxButtons.OK, MessageBoxIcon.Information);
+                MessageBox.Show(string.Format(Messages.PrimaryContactSetFormat(), contact, contact.Company), Messages.MessageBoxTitle(), MessageBoxButtons.OK, MessageBoxIcon.Information);
                 m_actApp.RefreshView(m_actApp.CurrentViewName);
             }
             catch (Exception ex)
@@ -352,7 +352,7 @@ namespace PrimaryContactTool.ActPlugin
             else
             {
                 if (string.IsNullOrEmpty(primaryContact.Company))
-                    throw new Exception(string.Format(Messages.MissingContactMessage(), primaryContact));
+                    throw new Exception(string.Format(Messages.NoCompanyMessageFormat(), primaryContact));
 
                 // link the contact to the company of the same name
                 company = GetOrCreateCompany(primaryContact.Company);
@@ -380,11 +380,11 @@ namespace PrimaryContactTool.ActPlugin
                         if (config.TablesToExlcude.Contains(ced.Name))
                             continue;
 
-                        CustomEntityList<CustomSubEntity> entities2 = m_actApp.ActFramework.CustomEntities.GetSubEntityManager<CustomSubEntity>(ced).GetCustomSubEntities(ct, new SortCriteria[0]);
+                        CustomEntityList<CustomSubEntity> subEntityRecords = m_actApp.ActFramework.CustomEntities.GetSubEntityManager<CustomSubEntity>(ced).GetCustomSubEntities(ct, new SortCriteria[0]);
 
-                        if (entities2 != null)
+                        if (subEntityRecords != null)
                         {
-                            foreach (CustomSubEntity se in entities2)
+                            foreach (CustomSubEntity se in subEntityRecords)
                             {
                                 try
                                 {

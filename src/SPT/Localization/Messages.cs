@@ -17,9 +17,9 @@ namespace SPT.Localization
         public static string ConfirmSetPrimaryPrompt() => "Link the records of the custom tables that are not excluded to this primary contact too?";
         public static string CompletionMessage() => "The primary contacts have been set.";
         /// <summary>Format: {0} the contact, {1} its company.</summary>
-        public static string DuplicateMessageFormat() => "{0} is now the primary contact of {1}.";
+        public static string PrimaryContactSetFormat() => "{0} is now the primary contact of {1}.";
         /// <summary>Format: {0} the contact.</summary>
-        public static string MissingContactMessage() => "{0} has no company.";
+        public static string NoCompanyMessageFormat() => "{0} has no company.";
         public static string NoContactsWarning() => "No primary contacts were found.";
         public static string NoPrimaryContactsWarning() => NoContactsWarning();
         public static string GetTablesGroupText() => "Custom tables";
