@@ -517,7 +517,7 @@ namespace PrimaryContactTool.ActPlugin
 
         private static string GetNoContactsFoundMessage()
         {
-            return Messages.NoContactsWarning();
+            return Messages.NoPrimaryContactsWarning();
         }
     }
 }

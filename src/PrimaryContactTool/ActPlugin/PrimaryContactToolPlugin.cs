@@ -668,7 +668,7 @@ namespace PrimaryContactTool.ActPlugin
 
             if ((cl == null) || (cl.Count == 0))
             {
-                MessageBox.Show(Messages.NoContactsWarning(), "", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                MessageBox.Show(Messages.NoPrimaryContactsWarning(), "", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;
             }
 

@@ -6,7 +6,6 @@ namespace SPT.Localization
     public static class Messages
     {
         public static string MessageBoxTitle() => "Primary Contact Tool";
-        public static string GetMessageCaption() => MessageBoxTitle();
         public static string SettingsTooltip() => "Primary contact settings";
         public static string LookupTooltip() => "Look up primary contacts";
         public static string SetPrimaryTooltip() => "Make each contact of the current list the primary contact of its company";
@@ -20,8 +19,7 @@ namespace SPT.Localization
         public static string PrimaryContactSetFormat() => "{0} is now the primary contact of {1}.";
         /// <summary>Format: {0} the contact.</summary>
         public static string NoCompanyMessageFormat() => "{0} has no company.";
-        public static string NoContactsWarning() => "No primary contacts were found.";
-        public static string NoPrimaryContactsWarning() => NoContactsWarning();
+        public static string NoPrimaryContactsWarning() => "No primary contacts were found.";
         public static string GetTablesGroupText() => "Custom tables";
         public static string GetTablesInfoText() => "Tables whose records are not linked to the primary contact:";
         public static string GetSaveButtonText() => "&Save";

@@ -410,7 +410,7 @@ namespace Norreren.Util.LinkedContactUpdater
 
         internal static object GetMessageCaption()
         {
-            return Messages.GetMessageCaption();
+            return Messages.MessageBoxTitle();
         }
 
         internal static System.Windows.Forms.DialogResult ShowMessage(object o, object v, System.Windows.Forms.MessageBoxButtons w, System.Windows.Forms.MessageBoxIcon x)

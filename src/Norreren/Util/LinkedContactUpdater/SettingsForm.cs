@@ -83,7 +83,7 @@ namespace Norreren.Util.LinkedContactUpdater
             catch (Exception ex)
             {
                 System.Windows.Forms.MessageBox.Show(ex.ToString(),
-                    Messages.GetMessageCaption(), MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    Messages.MessageBoxTitle(), MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
 
         }
