@@ -16,7 +16,7 @@ namespace PrimaryContactTool
 {
     public partial class FindDupesForms : Form
     {
-        private ActApplication _activeConnection;
+        private ActApplication _actApplication;
         private BackgroundWorker _backgroundWorker;
         private ContactList _primaryContacts;
         /// <summary>
@@ -25,8 +25,8 @@ namespace PrimaryContactTool
         /// </summary>
         private HashSet<Guid> _checkedContacts;
         private int _contactCount;
-        private bool _reportProgress;
-        private void Form1_Load(object sender, EventArgs e)
+        private bool _slowMode;
+        private void FindDupesForms_Load(object sender, EventArgs e)
         {
             try
             {
@@ -36,9 +36,9 @@ namespace PrimaryContactTool
                 _progressBar.Value = 0;
 
                 _backgroundWorker = new BackgroundWorker();
-                _backgroundWorker.ProgressChanged += new ProgressChangedEventHandler(backgroundWorker1_ProgressChanged);
-                _backgroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(backgroundWorker1_RunWorkerCompleted);
-                _backgroundWorker.DoWork += new DoWorkEventHandler(backgroundWorker1_DoWork);
+                _backgroundWorker.ProgressChanged += new ProgressChangedEventHandler(_backgroundWorker_ProgressChanged);
+                _backgroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(_backgroundWorker_RunWorkerCompleted);
+                _backgroundWorker.DoWork += new DoWorkEventHandler(_backgroundWorker_DoWork);
                 _backgroundWorker.WorkerSupportsCancellation = true;
                 _backgroundWorker.WorkerReportsProgress = true;
 
@@ -55,10 +55,10 @@ namespace PrimaryContactTool
                 _contactCount = _primaryContacts.Count;
                 _progressBar.Maximum = _contactCount;
                 // Fewer than 50 contacts turns on the per-contact pause in
-                // backgroundWorker1_DoWork.
+                // _backgroundWorker_DoWork.
                 if (_contactCount < 50)
                 {
-                    _reportProgress = true;
+                    _slowMode = true;
                 }
 
                 _backgroundWorker.RunWorkerAsync();
@@ -78,17 +78,17 @@ namespace PrimaryContactTool
             Text = Strings.FindDuplicates;
         }
 
-        void backgroundWorker1_ProgressChanged(object sender, ProgressChangedEventArgs e)
+        void _backgroundWorker_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
             _progressBar.Value = e.ProgressPercentage;
-            _labelStatus.Text = String.Format(Strings.PrimaryContactsProgress, e.ProgressPercentage, _contactCount, Strings.PrimaryContactsProgress);
+            _labelStatus.Text = String.Format(Strings.PrimaryContactsProgress, e.ProgressPercentage, _contactCount);
         }
 
         /// <summary>
         /// This runs on the UI thread. Every branch closes the form: errors and cancels close
         /// without a report.
         /// </summary>
-        void backgroundWorker1_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        void _backgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             if (e.Error != null)
             {
@@ -123,13 +123,13 @@ namespace PrimaryContactTool
             {
                 // This loads all collected IDs as one list, with an empty sort order, for the list
                 // view.
-                ContactList cl = (ContactList)_activeConnection.ActFramework.Contacts.GetContactsByID(new SortCriteria[] { }, _checkedContacts.ToArray());
-                _activeConnection.UILookupManager.LookupContacts(cl);
-                _activeConnection.UIContactManager.ShowListView();
+                ContactList cl = (ContactList)_actApplication.ActFramework.Contacts.GetContactsByID(new SortCriteria[] { }, _checkedContacts.ToArray());
+                _actApplication.UILookupManager.LookupContacts(cl);
+                _actApplication.UIContactManager.ShowListView();
             }
         }
 
-        void backgroundWorker1_DoWork(object sender, DoWorkEventArgs e)
+        void _backgroundWorker_DoWork(object sender, DoWorkEventArgs e)
         {
             int i = 0;
             
@@ -143,7 +143,7 @@ namespace PrimaryContactTool
 
                 // Each contact takes at least 250 ms in small runs, so 40 contacts take at least
                 // 10 seconds. Lists of 50 or more run without the pause.
-                if (_reportProgress)
+                if (_slowMode)
                     System.Threading.Thread.Sleep(250);
 
                 // CancelAsync only raises this flag. It is checked once per contact and again
@@ -185,7 +185,7 @@ namespace PrimaryContactTool
         private ContactList GetPrimaryContacts()
         {            
             MutableEntityFieldDescriptor mefd = PrimaryContactTool.ActPlugin.PrimaryContactToolPlugin.GetFavField();
-            return (ContactList)_activeConnection.ActFramework.Contacts.GetContacts(new SortCriteria[] { },
+            return (ContactList)_actApplication.ActFramework.Contacts.GetContacts(new SortCriteria[] { },
                 new Act.Framework.IFilterCriteria[]{ new ComparisonFilterCriteria(mefd, ComparisonFilterCriteria.Operation.Equals, true) });
         }
 
@@ -195,15 +195,14 @@ namespace PrimaryContactTool
             // having no duplicates.
             if (String.IsNullOrEmpty(email)) return null;
             MutableEntityFieldDescriptor mefd = 
-                _activeConnection.ActFramework.Contacts.GetMutableEntityFieldDescriptor(Strings.PrimaryEMail, Act.Framework.MutableEntities.FieldNameType.Alias);
-            CriteriaColumn cc = _activeConnection.ActFramework.Lookups.GetCriteriaColumn(mefd);
+                _actApplication.ActFramework.Contacts.GetMutableEntityFieldDescriptor(Strings.PrimaryEMail, Act.Framework.MutableEntities.FieldNameType.Alias);
+            CriteriaColumn cc = _actApplication.ActFramework.Lookups.GetCriteriaColumn(mefd);
             Criteria[] criteria = new Criteria[]
             {
                 new Criteria(LogicalOperator.And, 0, 0, cc, OperatorEnum.EQUAL, email)
             };
 
-            ContactList cl = (ContactList)_activeConnection.ActFramework.Lookups.LookupContactsReplace(criteria, true, true).GetContacts(new SortCriteria[]{});
-            return cl;
+            return (ContactList)_actApplication.ActFramework.Lookups.LookupContactsReplace(criteria, true, true).GetContacts(new SortCriteria[]{});
         }
 
         private void _buttonCancel_Click(object sender, EventArgs e)

@@ -64,12 +64,12 @@ namespace PrimaryContactTool
                 this.bkWorker.WorkerReportsProgress = true;
 
                 // Do the work to check if individual has duplicates or not.
-                this.bkWorker.DoWork += new DoWorkEventHandler(sourceWorker_DoWork);
+                this.bkWorker.DoWork += new DoWorkEventHandler(bkWorker_DoWork);
 
                 // When it's done run this method to display any duplicates found.
-                this.bkWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(sourceWorker_RunWorkerCompleted);
+                this.bkWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(bkWorker_RunWorkerCompleted);
 
-                this.bkWorker.ProgressChanged += new ProgressChangedEventHandler(sourceWorker_ProgressChanged);
+                this.bkWorker.ProgressChanged += new ProgressChangedEventHandler(bkWorker_ProgressChanged);
 
                 primaryContacts = getPrimaryContactsList();
 
@@ -125,7 +125,7 @@ namespace PrimaryContactTool
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void sourceWorker_ProgressChanged(object sender, ProgressChangedEventArgs e)
+        private void bkWorker_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
             // Runs on the UI thread via ProgressChanged, so the label can be set directly here.
             pb_Progress.Value = e.ProgressPercentage;
@@ -137,7 +137,7 @@ namespace PrimaryContactTool
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void sourceWorker_RunWorkerCompleted(Object sender, RunWorkerCompletedEventArgs e)
+        private void bkWorker_RunWorkerCompleted(Object sender, RunWorkerCompletedEventArgs e)
         {
             //Check the state of the backgroundworker and update the form's controls accordingly.
             if (e.Error != null)
@@ -201,7 +201,7 @@ namespace PrimaryContactTool
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void sourceWorker_DoWork(object sender, DoWorkEventArgs e)
+        private void bkWorker_DoWork(object sender, DoWorkEventArgs e)
         {
 
             int progress = 0;
@@ -239,7 +239,7 @@ namespace PrimaryContactTool
 
                     // Empty or null addresses return null here, so contacts without an email are
                     // skipped and never counted.
-                    ContactList dupes = generalLookup(emailToLookup);
+                    ContactList dupes = lookupByEmail(emailToLookup);
 
                     // A count of 1 is the contact itself; only two or more matches mean a shared
                     // address, and every match, including the primary contact, is recorded.
@@ -275,7 +275,7 @@ namespace PrimaryContactTool
                 { new ComparisonFilterCriteria(primaryContactField, ComparisonFilterCriteria.Operation.IsEqualTo, true) });
         }
 
-        private ContactList generalLookup(string emailAddress)
+        private ContactList lookupByEmail(string emailAddress)
         {
             if (string.IsNullOrEmpty(emailAddress))
             {
