@@ -19,7 +19,7 @@ namespace Norreren.Util.LinkedContactUpdater
         /// Load and OK both pass this value to GetTypePath, so the dialog reads and writes the same
         /// file; change it in one place only.
         /// </summary>
-        private const SupplementalType ConfigFileType = (SupplementalType)4;
+        private const SupplementalType ConfigFileType = SupplementalType.Addins;
         private ActApplication Application;
         #endregion
         
@@ -178,7 +178,7 @@ namespace Norreren.Util.LinkedContactUpdater
             //
             this.tablesGroupBox.Controls.Add(this.tablesLabel);
             this.tablesGroupBox.Location = new System.Drawing.Point(12, 125);
-            this.tablesGroupBox.Name = "H15asp3cWC";
+            this.tablesGroupBox.Name = "tablesGroupBox";
             this.tablesGroupBox.Size = new System.Drawing.Size(585, 188);
             this.tablesGroupBox.TabIndex = 0;
             this.tablesGroupBox.TabStop = false;
@@ -188,7 +188,7 @@ namespace Norreren.Util.LinkedContactUpdater
             //
             this.tablesLabel.AutoSize = true;
             this.tablesLabel.Location = new System.Drawing.Point(6, 23);
-            this.tablesLabel.Name = "xOBarGBJ3v";
+            this.tablesLabel.Name = "tablesLabel";
             this.tablesLabel.Size = new System.Drawing.Size(386, 13);
             this.tablesLabel.TabIndex = 0;
             this.tablesLabel.Text = "Räume, die vom Zuordnen für OP-Konversionen ausgenommen werden sollen:";
@@ -198,7 +198,7 @@ namespace Norreren.Util.LinkedContactUpdater
             this.tablesListBox.CheckOnClick = true;
             this.tablesListBox.FormattingEnabled = true;
             this.tablesListBox.Location = new System.Drawing.Point(18, 164);
-            this.tablesListBox.Name = "eKUay3iPIo";
+            this.tablesListBox.Name = "tablesListBox";
             this.tablesListBox.Size = new System.Drawing.Size(570, 139);
             this.tablesListBox.Sorted = true;
             this.tablesListBox.TabIndex = 1;
@@ -206,7 +206,7 @@ namespace Norreren.Util.LinkedContactUpdater
             // okButton
             //
             this.okButton.Location = new System.Drawing.Point(441, 319);
-            this.okButton.Name = "B3taKlxcZK";
+            this.okButton.Name = "okButton";
             this.okButton.Size = new System.Drawing.Size(75, 23);
             this.okButton.TabIndex = 1;
             this.okButton.Text = "&OK";
@@ -216,7 +216,7 @@ namespace Norreren.Util.LinkedContactUpdater
             // cancelButton
             //
             this.cancelButton.Location = new System.Drawing.Point(522, 319);
-            this.cancelButton.Name = "lf9aVqq8zh";
+            this.cancelButton.Name = "cancelButton";
             this.cancelButton.Size = new System.Drawing.Size(75, 23);
             this.cancelButton.TabIndex = 2;
             this.cancelButton.Text = "Cancel";
@@ -229,7 +229,7 @@ namespace Norreren.Util.LinkedContactUpdater
             this.optionsGroupBox.Controls.Add(this.captionTextBox);
             this.optionsGroupBox.Controls.Add(this.copyRecordsCheckBox);
             this.optionsGroupBox.Location = new System.Drawing.Point(12, 18);
-            this.optionsGroupBox.Name = "vbEaYyeoSy";
+            this.optionsGroupBox.Name = "optionsGroupBox";
             this.optionsGroupBox.Size = new System.Drawing.Size(585, 101);
             this.optionsGroupBox.TabIndex = 3;
             this.optionsGroupBox.TabStop = false;
@@ -239,7 +239,7 @@ namespace Norreren.Util.LinkedContactUpdater
             //
             this.captionLabel.AutoSize = true;
             this.captionLabel.Location = new System.Drawing.Point(6, 49);
-            this.captionLabel.Name = "WzYa9opm0v";
+            this.captionLabel.Name = "captionLabel";
             this.captionLabel.Size = new System.Drawing.Size(114, 13);
             this.captionLabel.TabIndex = 2;
             this.captionLabel.Text = "Schaltfläche Beschriftung:";
@@ -247,7 +247,7 @@ namespace Norreren.Util.LinkedContactUpdater
             // captionTextBox
             //
             this.captionTextBox.Location = new System.Drawing.Point(9, 69);
-            this.captionTextBox.Name = "hVsaI4gZu9";
+            this.captionTextBox.Name = "captionTextBox";
             this.captionTextBox.Size = new System.Drawing.Size(266, 20);
             this.captionTextBox.TabIndex = 1;
             //
@@ -255,7 +255,7 @@ namespace Norreren.Util.LinkedContactUpdater
             //
             this.copyRecordsCheckBox.AutoSize = true;
             this.copyRecordsCheckBox.Location = new System.Drawing.Point(9, 19);
-            this.copyRecordsCheckBox.Name = "Q5AawAcXCK";
+            this.copyRecordsCheckBox.Name = "copyRecordsCheckBox";
             this.copyRecordsCheckBox.Size = new System.Drawing.Size(399, 17);
             this.copyRecordsCheckBox.TabIndex = 0;
             this.copyRecordsCheckBox.Text = "Custom Conversions verwenden";
@@ -274,7 +274,7 @@ namespace Norreren.Util.LinkedContactUpdater
             this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
             this.MaximizeBox = false;
             this.MinimizeBox = false;
-            this.Name = "yRSa8QapyI";
+            this.Name = "SettingsForm";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
             this.Text = "OME Link Contact Buetton Einstellungen";
             this.Load += new System.EventHandler(this.SettingsForm_Load);
