@@ -29,7 +29,6 @@ namespace Norreren.Util.LinkedContactUpdater.Config
 
         public ConfigItem LoadConfig()
         {
-            FileStream fsSource = null;
             ConfigItem cfi = null;
 
             try
@@ -60,13 +59,6 @@ namespace Norreren.Util.LinkedContactUpdater.Config
             {
                 // Wraps read and parse errors, keeping the original as the inner exception.
                 throw new System.Exception("Unable to load Configuration. " + ex.Message, ex);
-            }
-            finally
-            {
-                if (fsSource != null)
-                {
-                    fsSource.Close();
-                }
             }
             return (cfi);
         }
