@@ -402,15 +402,15 @@ namespace PrimaryContactTool.ActPlugin
         private void ShowPrimaryContacts_Command(string o)
         {
             // Every contact whose flag field is true, meaning the primary contacts.
-            ContactList v = _app.ActFramework.Contacts.GetContacts(new SortCriteria[0], new IFilterCriteria[] { new ComparisonFilterCriteria(_fav, ComparisonFilterCriteria.Operation.Equal, true) });
+            ContactList primaryContactList = _app.ActFramework.Contacts.GetContacts(new SortCriteria[0], new IFilterCriteria[] { new ComparisonFilterCriteria(_fav, ComparisonFilterCriteria.Operation.Equal, true) });
 
-            if (v == null || v.Count == 0)
+            if (primaryContactList == null || primaryContactList.Count == 0)
             {
                 MessageBox.Show(GetNoContactsFoundMessage(), "", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;
             }
 
-            _app.UILookupManager.LookupContacts(v);
+            _app.UILookupManager.LookupContacts(primaryContactList);
             _app.UIContactManager.ShowListView();
         }
 

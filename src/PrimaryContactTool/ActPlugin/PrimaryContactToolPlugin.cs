@@ -296,7 +296,7 @@ namespace PrimaryContactTool.ActPlugin
         {
             try
             {
-                // The norreren is sent first so the current contact is saved before it is reread.
+                // The keys are sent first so the current contact is saved before it is reread.
                 SendKeys.SendWait(StringTable.Get(2616));
 
                 Contact contact = m_actApp.ApplicationState.CurrentContact;

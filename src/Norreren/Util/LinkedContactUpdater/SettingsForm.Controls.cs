@@ -62,10 +62,10 @@ namespace Norreren.Util.LinkedContactUpdater
                 // current table is not shown.
                 for (int i = 0; i < GetListItemCount(GetListItems(tablesListBox)); i++)
                 {
-                    object checkey = GetListItemAt(GetListItems(tablesListBox), i);
+                    object listItem = GetListItemAt(GetListItems(tablesListBox), i);
                     // Contains compares the list item, the descriptor Name, with the stored
                     // entries. Only exact matches get checked.
-                    if (config.TablesToExlcude.Contains(checkey))
+                    if (config.TablesToExlcude.Contains(listItem))
                     {
                         SetListItemChecked(tablesListBox, i, true);
                     }

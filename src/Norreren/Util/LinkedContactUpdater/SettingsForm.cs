@@ -65,10 +65,10 @@ namespace Norreren.Util.LinkedContactUpdater
 
                 // copy each checked item in the form in to the account settings according to table caption, and save!
 
-                foreach (object o2 in checkedListBox1.CheckedItems)
+                foreach (object checkedTable in checkedListBox1.CheckedItems)
                 {
 
-                    config.TablesToExlcude.Add(o2.ToString());
+                    config.TablesToExlcude.Add(checkedTable.ToString());
                 }
 
                 config.CopyRecordManager = checkAssociatedContactBox.Checked;
