@@ -32,12 +32,12 @@ namespace Norreren.Util.LinkedContactUpdater.Config
 				string text = "";
 				using (StreamReader streamReader = new StreamReader(sConfigPath, Encoding.UTF8))
 				{
-					string text2;
-					while ((text2 = streamReader.ReadLine()) != null)
+					string jsonLine;
+					while ((jsonLine = streamReader.ReadLine()) != null)
 					{
 						// Lines are joined without separators, which still parses because JSON
 						// treats newlines as whitespace.
-						text += text2;
+						text += jsonLine;
 					}
 				}
 				return JsonConvert.DeserializeObject<ConfigItem>(text);
